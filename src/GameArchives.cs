@@ -407,6 +407,11 @@ public class GameArchives
     //解锁对象集合
     public static List<UnclockData> Lis_UnclockData = new List<UnclockData>();
 
+    public class UnclockPrefab
+    {
+        public const int Road = 2; // map unlock type
+    }
+
     public class UnclockData
     {
         public int UnclockType = -1;
@@ -498,14 +503,14 @@ public class GameArchives
     /// </summary>
     public static bool IsUnclockObj(string key)
     {
-        return true;
+        return PlayerPrefs.GetInt("UnClock-" + key, 0) == 1;
     }
     /// <summary>
     /// 解锁效果
     /// </summary>
     public static bool IsUnclockEffect(string key)
     {
-        return true;
+        return PlayerPrefs.GetInt("UnClockEffect-" + key, 0) == 1;
     }
     /// <summary>
     /// 解锁商品根据等级初始化
@@ -581,7 +586,7 @@ public class GameArchives
         PlayerPrefs.Save();
     }
     //消费金额获得金币
-    public static void AddGold(int count, int from)
+    public static void AddGold(int count, int from = 0)
     {
         GoldCount += count;
     }

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using GameSaving;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -105,6 +104,8 @@ public class HomePanel : EffectWidget
         Settine = MTUtils.FindComponent<RectTransform>(gameObject, "Settine");
         Settingpanel = MTUtils.FindComponent<Button>(gameObject, "Settingpanel");
         Settingpanel.onClick.AddListener(OnClickCloseSetting);
+        MTUtils.FindComponent<Button>(gameObject, "btn_left").onClick.AddListener(OnClickLeft);
+        MTUtils.FindComponent<Button>(gameObject, "btn_right").onClick.AddListener(OnClickRight);
         InitSetting();
     }
 

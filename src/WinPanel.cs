@@ -498,7 +498,7 @@ public class WinPanel : EffectWidget
 
     /// <summary>
     /// There are two kinds of row. Local rows have no Id and get IsPlayer from the caller. Rows
-    /// with an Id are marked as the player when the Id equals GameCenterID.
+    /// with an Id are marked as the player when the Id equals GameCenterID or IsLocalPlayer is set.
     /// </summary>
     public class RankData
     {
@@ -521,10 +521,10 @@ public class WinPanel : EffectWidget
             AddScore = score;
             IsPlayer = isplayer;
         }
-        public RankData(string id, string name, Texture2D icon, int ranking, string maxscore, int score, bool isGamecenter = true)
+        public RankData(string id, string name, Texture2D icon, int ranking, string maxscore, int score, bool isGamecenter = true, bool IsLocalPlayer = false)
         {
             Id = id;
-            if (GameArchives.GameCenterID == Id)
+            if (GameArchives.GameCenterID == Id || IsLocalPlayer)
             {
                 IsPlayer = true;
             }

@@ -1,0 +1,77 @@
+using UnityEngine;
+
+/// <summary>
+/// A computer actor named after a random rank row. Outside the tutorial it walks to the nearest
+/// free bomb, picks it up and throws it at the nearest actor.
+/// </summary>
+public class AIActor : Actor
+{
+    public int PlayerUid = -1;
+    public bool _isGuidance = false;
+    public Vector3 GradeDifficulty;
+
+    Rigidbody sRigidbody;
+
+    protected override void Awake()
+    {
+        base.Awake();
+        sRigidbody = GetComponent<Rigidbody>();
+    }
+
+    protected override void OnEnable()
+    {
+        base.OnEnable();
+        var t_lis = RankTemplate.Lis();
+        RankTemplate t_rank = t_lis[Random.Range(0, t_lis.Count)];
+        _name = t_rank.PlayerName;
+        mFlag = t_rank.NationalFlag.ToLower();
+    }
+
+    protected override void Update()
+    {
+        base.Update();
+        if (_isGuidance)
+        {
+            return;
+        }
+        Transform t_target = null;
+        if (mHoldBomm == null)
+        {
+            foreach (Bomm t_bomm in Bomm.Lis_Bomm)
+            {
+                if (t_bomm.mState == BommStateType.Idle && (t_target == null || Bomm.FlatDistance(t_bomm.transform.position, transform.position) < Bomm.FlatDistance(t_target.position, transform.position)))
+                {
+                    t_target = t_bomm.transform;
+                }
+            }
+        }
+        else
+        {
+            foreach (Actor t_actor in Lis_Actor)
+            {
+                if (t_actor != this && (t_target == null || Bomm.FlatDistance(t_actor.transform.position, transform.position) < Bomm.FlatDistance(t_target.position, transform.position)))
+                {
+                    t_target = t_actor.transform;
+                }
+            }
+        }
+        if (t_target == null)
+        {
+            sRigidbody.velocity = Vector3.zero;
+            return;
+        }
+        Vector3 t_dir = t_target.position - transform.position;
+        t_dir.y = 0;
+        transform.rotation = Quaternion.Euler(0f, Mathf.Atan2(t_dir.x, t_dir.z) * Mathf.Rad2Deg - 90f, 0f);
+        // Within throwing reach of the target it stops and throws.
+        if (mHoldBomm != null && t_dir.magnitude < 4f)
+        {
+            sRigidbody.velocity = Vector3.zero;
+            ThrowPickup();
+        }
+        else
+        {
+            sRigidbody.velocity = transform.right * GameSetting.Instance.PlayerAccel;
+        }
+    }
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// A callback without parameters.
+/// </summary>
+public delegate void ED_Void();
