@@ -90,16 +90,11 @@ public class PlayerActor : Actor
     }
 
     /// <summary>
-    /// Shows the named model; while isTemporary it is not stored as the player's choice.
+    /// Shows the named model without storing it as the player's choice.
     /// </summary>
     public List<ColorTemplate> ChangeModel(string modelName, out bool unlocked, bool isTemporary)
     {
-        List<ColorTemplate> t_lis = base.ChangeModel(ActorTemplate.Lis().FindIndex(item => item.ModelName == modelName) - mModelIndex, out unlocked);
-        if (!isTemporary)
-        {
-            GameArchives.SetSelectModel(mModelIndex, mModelName);
-        }
-        return t_lis;
+        return base.ChangeModel(ActorTemplate.Lis().FindIndex(item => item.ModelName == modelName) - mModelIndex, out unlocked);
     }
 
     public override void ChangeColor(int index)

@@ -57,12 +57,12 @@ namespace UnityEngine
             Step(Math.Max(1, (int)Math.Ceiling(seconds / (FrameTime * Math.Max(Time.timeScale, 1e-3f)) - 1e-3)));
         }
 
-        /// <summary>Drops every object, timer and coroutine and restarts time, for a fresh run.</summary>
+        /// <summary>Destroys every object (as quitting does) and drops timers and coroutines and restarts time, for a fresh run.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in sObjects.ToList())
+            foreach (GameObject go in sObjects.Where(g => g.transform.parent == null).ToList())
             {
-                MarkDestroyed(go);
+                DestroyNow(go);
             }
             sObjects.Clear();
             sBehaviours.Clear();
