@@ -35,7 +35,16 @@ public abstract class GameTest : IDisposable
         GameArchives.OnLineGameTimes = 0;
         PopupGold.Lis_PopupGold.Clear();
         LoadingScene.Loading = false;
+        UnityEngine.Random.InitState(7);
         Scenes.Register();
+    }
+
+    /// <summary>Saves of a player past the tutorial who has claimed today's sign-in.</summary>
+    protected static void Returning()
+    {
+        PlayerPrefs.SetInt("GA-FirstPlayGame", 1);
+        PlayerPrefs.SetInt("GA-SignInDate", DateTime.Now.DayOfYear);
+        PlayerPrefs.SetInt("GA-SignInYear", DateTime.Now.Year);
     }
 
     public void Dispose()
