@@ -3,115 +3,114 @@
 using System;
 using System.Collections;
 
-namespace UnityEngine
+namespace UnityEngine;
+
+public class Component : Object
 {
-    public class Component : Object
+    internal GameObject mGameObject;
+
+    public GameObject gameObject { get { return mGameObject; } }
+    public Transform transform { get { return mGameObject.transform; } }
+    public string tag { get { return mGameObject.tag; } set { mGameObject.tag = value; } }
+
+    protected override string GetName() { return mGameObject != null ? mGameObject.name : base.GetName(); }
+    protected override void SetName(string value) { if (mGameObject != null) { mGameObject.name = value; } else { base.SetName(value); } }
+
+    public T GetComponent<T>() { return mGameObject.GetComponent<T>(); }
+    public Component GetComponent(Type type) { return mGameObject.GetComponent(type); }
+    public T[] GetComponents<T>() { return mGameObject.GetComponents<T>(); }
+    public T GetComponentInChildren<T>(bool includeInactive = false) { return mGameObject.GetComponentInChildren<T>(includeInactive); }
+    public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return mGameObject.GetComponentsInChildren<T>(includeInactive); }
+    public T GetComponentInParent<T>() { return mGameObject.GetComponentInParent<T>(); }
+    public bool CompareTag(string t) { return mGameObject.CompareTag(t); }
+    public void SendMessage(string methodName, object value = null) { mGameObject.SendMessage(methodName, value); }
+}
+
+public class Behaviour : Component
+{
+    internal bool mEnabled = true;
+
+    public bool enabled
     {
-        internal GameObject mGameObject;
-
-        public GameObject gameObject { get { return mGameObject; } }
-        public Transform transform { get { return mGameObject.transform; } }
-        public string tag { get { return mGameObject.tag; } set { mGameObject.tag = value; } }
-
-        protected override string GetName() { return mGameObject != null ? mGameObject.name : base.GetName(); }
-        protected override void SetName(string value) { if (mGameObject != null) { mGameObject.name = value; } else { base.SetName(value); } }
-
-        public T GetComponent<T>() { return mGameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return mGameObject.GetComponent(type); }
-        public T[] GetComponents<T>() { return mGameObject.GetComponents<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive = false) { return mGameObject.GetComponentInChildren<T>(includeInactive); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return mGameObject.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return mGameObject.GetComponentInParent<T>(); }
-        public bool CompareTag(string t) { return mGameObject.CompareTag(t); }
-        public void SendMessage(string methodName, object value = null) { mGameObject.SendMessage(methodName, value); }
-    }
-
-    public class Behaviour : Component
-    {
-        internal bool mEnabled = true;
-
-        public bool enabled
+        get { return mEnabled; }
+        set
         {
-            get { return mEnabled; }
-            set
+            if (mEnabled != value)
             {
-                if (mEnabled != value)
-                {
-                    mEnabled = value;
-                    Engine.Refresh(gameObject, this);
-                }
+                mEnabled = value;
+                Engine.Refresh(gameObject, this);
             }
         }
-
-        public bool isActiveAndEnabled { get { return mEnabled && gameObject != null && gameObject.activeInHierarchy; } }
     }
 
-    public class MonoBehaviour : Behaviour
+    public bool isActiveAndEnabled { get { return mEnabled && gameObject != null && gameObject.activeInHierarchy; } }
+}
+
+public class MonoBehaviour : Behaviour
+{
+    internal bool mAwoken;
+    internal bool mStarted;
+    internal bool mOnEnabled;
+
+    public bool useGUILayout { get; set; }
+
+    public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
+    public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
+    public void CancelInvoke() { Engine.CancelInvoke(this, null); }
+    public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
+    public bool IsInvoking() { return Engine.IsInvoking(this, null); }
+    public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
+
+    public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
+    public void StopCoroutine(Coroutine routine) { Engine.StopCoroutine(this, routine, null); }
+    public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutine(this, null, routine); }
+    public void StopAllCoroutines() { Engine.StopCoroutine(this, null, null); }
+
+    public static void print(object message) { Debug.Log(message); }
+}
+
+public class YieldInstruction { }
+
+public sealed class Coroutine : YieldInstruction
+{
+    internal MonoBehaviour mOwner;
+    internal IEnumerator mRoot;
+    internal System.Collections.Generic.Stack<IEnumerator> mStack = new System.Collections.Generic.Stack<IEnumerator>();
+    internal object mWait;
+    internal float mResumeAt;
+    internal int mResumeFrame;
+    internal bool mDone;
+}
+
+public class WaitForSeconds : YieldInstruction
+{
+    internal float mSeconds;
+    public WaitForSeconds(float seconds) { mSeconds = seconds; }
+}
+
+public class WaitForSecondsRealtime : YieldInstruction
+{
+    internal float mSeconds;
+    public WaitForSecondsRealtime(float seconds) { mSeconds = seconds; }
+}
+
+public class WaitForEndOfFrame : YieldInstruction { }
+
+public class WaitUntil : YieldInstruction
+{
+    internal Func<bool> mPredicate;
+    public WaitUntil(Func<bool> predicate) { mPredicate = predicate; }
+}
+
+public class AsyncOperation : YieldInstruction
+{
+    public bool isDone { get; internal set; }
+    public float progress { get { return isDone ? 1f : 0f; } }
+    public bool allowSceneActivation { get; set; } = true;
+    public event Action<AsyncOperation> completed;
+    internal void Complete()
     {
-        internal bool mAwoken;
-        internal bool mStarted;
-        internal bool mOnEnabled;
-
-        public bool useGUILayout { get; set; }
-
-        public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { Engine.CancelInvoke(this, null); }
-        public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
-        public bool IsInvoking() { return Engine.IsInvoking(this, null); }
-        public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
-
-        public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-        public void StopCoroutine(Coroutine routine) { Engine.StopCoroutine(this, routine, null); }
-        public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutine(this, null, routine); }
-        public void StopAllCoroutines() { Engine.StopCoroutine(this, null, null); }
-
-        public static void print(object message) { Debug.Log(message); }
-    }
-
-    public class YieldInstruction { }
-
-    public sealed class Coroutine : YieldInstruction
-    {
-        internal MonoBehaviour mOwner;
-        internal IEnumerator mRoot;
-        internal System.Collections.Generic.Stack<IEnumerator> mStack = new System.Collections.Generic.Stack<IEnumerator>();
-        internal object mWait;
-        internal float mResumeAt;
-        internal int mResumeFrame;
-        internal bool mDone;
-    }
-
-    public class WaitForSeconds : YieldInstruction
-    {
-        internal float mSeconds;
-        public WaitForSeconds(float seconds) { mSeconds = seconds; }
-    }
-
-    public class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal float mSeconds;
-        public WaitForSecondsRealtime(float seconds) { mSeconds = seconds; }
-    }
-
-    public class WaitForEndOfFrame : YieldInstruction { }
-
-    public class WaitUntil : YieldInstruction
-    {
-        internal Func<bool> mPredicate;
-        public WaitUntil(Func<bool> predicate) { mPredicate = predicate; }
-    }
-
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
-        public event Action<AsyncOperation> completed;
-        internal void Complete()
-        {
-            isDone = true;
-            completed?.Invoke(this);
-        }
+        isDone = true;
+        completed?.Invoke(this);
     }
 }

@@ -8,584 +8,583 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 
-namespace UnityEngine
+namespace UnityEngine;
+
+public static class Engine
 {
-    public static class Engine
+    /// <summary>Seconds of game time per frame (before Time.timeScale).</summary>
+    public static float FrameTime = 1f / 60f;
+
+    /// <summary>Exceptions thrown by game callbacks; Unity logs them and goes on, and so does the loop.</summary>
+    public static readonly List<Exception> Exceptions = new List<Exception>();
+
+    internal const int DontDestroyScene = -1;
+    internal static int CurrentScene;
+    internal static bool BuildingAsset;
+    internal static event Action OnReset;
+
+    static int sSuspend;
+    static readonly List<GameObject> sObjects = new List<GameObject>();
+    static readonly List<MonoBehaviour> sBehaviours = new List<MonoBehaviour>();
+    static readonly List<Object> sDestroyQueue = new List<Object>();
+    static readonly List<Coroutine> sCoroutines = new List<Coroutine>();
+    static readonly List<Timer> sTimers = new List<Timer>();
+    static readonly Dictionary<(Type, string, int), MethodInfo> sMethods = new Dictionary<(Type, string, int), MethodInfo>();
+
+    class Timer
     {
-        /// <summary>Seconds of game time per frame (before Time.timeScale).</summary>
-        public static float FrameTime = 1f / 60f;
+        public float At;
+        public float Repeat = -1f;
+        public bool Unscaled;
+        public MonoBehaviour Behaviour;
+        public string Method;
+        public Object Owner;
+        public Action Action;
+    }
 
-        /// <summary>Exceptions thrown by game callbacks; Unity logs them and goes on, and so does the loop.</summary>
-        public static readonly List<Exception> Exceptions = new List<Exception>();
-
-        internal const int DontDestroyScene = -1;
-        internal static int CurrentScene;
-        internal static bool BuildingAsset;
-        internal static event Action OnReset;
-
-        static int sSuspend;
-        static readonly List<GameObject> sObjects = new List<GameObject>();
-        static readonly List<MonoBehaviour> sBehaviours = new List<MonoBehaviour>();
-        static readonly List<Object> sDestroyQueue = new List<Object>();
-        static readonly List<Coroutine> sCoroutines = new List<Coroutine>();
-        static readonly List<Timer> sTimers = new List<Timer>();
-        static readonly Dictionary<(Type, string, int), MethodInfo> sMethods = new Dictionary<(Type, string, int), MethodInfo>();
-
-        class Timer
+    /// <summary>Runs N frames.</summary>
+    public static void Step(int frames = 1)
+    {
+        for (int i = 0; i < frames; i++)
         {
-            public float At;
-            public float Repeat = -1f;
-            public bool Unscaled;
-            public MonoBehaviour Behaviour;
-            public string Method;
-            public Object Owner;
-            public Action Action;
+            Frame();
         }
+    }
 
-        /// <summary>Runs N frames.</summary>
-        public static void Step(int frames = 1)
+    /// <summary>Runs frames until the given seconds of game time have passed.</summary>
+    public static void StepSeconds(float seconds)
+    {
+        Step(Math.Max(1, (int)Math.Ceiling(seconds / (FrameTime * Math.Max(Time.timeScale, 1e-3f)) - 1e-3)));
+    }
+
+    /// <summary>Destroys every object (as quitting does) and drops timers and coroutines and restarts time, for a fresh run.</summary>
+    public static void Reset()
+    {
+        foreach (GameObject go in sObjects.Where(g => g.transform.parent == null).ToList())
         {
-            for (int i = 0; i < frames; i++)
+            DestroyNow(go);
+        }
+        sObjects.Clear();
+        sBehaviours.Clear();
+        sDestroyQueue.Clear();
+        sCoroutines.Clear();
+        sTimers.Clear();
+        Exceptions.Clear();
+        CurrentScene = 0;
+        sSuspend = 0;
+        Time.Reset();
+        Input.Reset();
+        OnReset?.Invoke();
+    }
+
+    static void Frame()
+    {
+        Time.Advance(FrameTime);
+        Input.BeginFrame();
+        SceneManagement.SceneManager.ProcessPending();
+        RunStarts();
+        CallAll("FixedUpdate");
+        foreach (Rigidbody body in AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.Components()).OfType<Rigidbody>().ToList())
+        {
+            body.Step(Time.fixedDeltaTime * Time.timeScale);
+        }
+        RunStarts();
+        CallAll("Update");
+        RunTimers();
+        RunCoroutines();
+        RunStarts();
+        CallAll("LateUpdate");
+        while (sDestroyQueue.Count > 0)
+        {
+            Object o = sDestroyQueue[0];
+            sDestroyQueue.RemoveAt(0);
+            DestroyNow(o);
+        }
+    }
+
+    internal static IEnumerable<GameObject> AllObjects() { return sObjects.Where(g => !g.mDestroyed).ToList(); }
+
+    internal static void Register(GameObject go) { sObjects.Add(go); }
+    internal static void RegisterBehaviour(MonoBehaviour mb) { sBehaviours.Add(mb); }
+
+    internal static IDisposable Suspend()
+    {
+        sSuspend++;
+        return new Resume();
+    }
+
+    class Resume : IDisposable
+    {
+        public void Dispose() { sSuspend--; }
+    }
+
+    internal static void Activate(GameObject go, bool unused) { Refresh(go); }
+
+    /// <summary>
+    /// Brings the behaviours of go's hierarchy (or the one component given) in line with their
+    /// active state: Awake on first activation, then OnEnable / OnDisable as they change.
+    /// </summary>
+    internal static void Refresh(GameObject go, Component only = null)
+    {
+        if (sSuspend > 0 || go.mIsAsset || go.mDestroyed)
+        {
+            return;
+        }
+        bool active = go.activeInHierarchy;
+        foreach (Component c in only != null ? new List<Component> { only } : go.Components().ToList())
+        {
+            if (!(c is MonoBehaviour mb) || mb.mDestroyed)
             {
-                Frame();
+                continue;
+            }
+            if (active && !mb.mAwoken)
+            {
+                mb.mAwoken = true;
+                CallMessage(mb, "Awake");
+            }
+            bool want = active && mb.mEnabled && !mb.mDestroyed && go.activeInHierarchy;
+            if (want && !mb.mOnEnabled)
+            {
+                mb.mOnEnabled = true;
+                CallMessage(mb, "OnEnable");
+            }
+            else if (!want && mb.mOnEnabled)
+            {
+                mb.mOnEnabled = false;
+                CallMessage(mb, "OnDisable");
             }
         }
-
-        /// <summary>Runs frames until the given seconds of game time have passed.</summary>
-        public static void StepSeconds(float seconds)
+        if (only == null)
         {
-            Step(Math.Max(1, (int)Math.Ceiling(seconds / (FrameTime * Math.Max(Time.timeScale, 1e-3f)) - 1e-3)));
-        }
-
-        /// <summary>Destroys every object (as quitting does) and drops timers and coroutines and restarts time, for a fresh run.</summary>
-        public static void Reset()
-        {
-            foreach (GameObject go in sObjects.Where(g => g.transform.parent == null).ToList())
+            foreach (Transform child in go.transform)
             {
-                DestroyNow(go);
-            }
-            sObjects.Clear();
-            sBehaviours.Clear();
-            sDestroyQueue.Clear();
-            sCoroutines.Clear();
-            sTimers.Clear();
-            Exceptions.Clear();
-            CurrentScene = 0;
-            sSuspend = 0;
-            Time.Reset();
-            Input.Reset();
-            OnReset?.Invoke();
-        }
-
-        static void Frame()
-        {
-            Time.Advance(FrameTime);
-            Input.BeginFrame();
-            SceneManagement.SceneManager.ProcessPending();
-            RunStarts();
-            CallAll("FixedUpdate");
-            foreach (Rigidbody body in AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.Components()).OfType<Rigidbody>().ToList())
-            {
-                body.Step(Time.fixedDeltaTime * Time.timeScale);
-            }
-            RunStarts();
-            CallAll("Update");
-            RunTimers();
-            RunCoroutines();
-            RunStarts();
-            CallAll("LateUpdate");
-            while (sDestroyQueue.Count > 0)
-            {
-                Object o = sDestroyQueue[0];
-                sDestroyQueue.RemoveAt(0);
-                DestroyNow(o);
+                Refresh(child.gameObject);
             }
         }
+    }
 
-        internal static IEnumerable<GameObject> AllObjects() { return sObjects.Where(g => !g.mDestroyed).ToList(); }
-
-        internal static void Register(GameObject go) { sObjects.Add(go); }
-        internal static void RegisterBehaviour(MonoBehaviour mb) { sBehaviours.Add(mb); }
-
-        internal static IDisposable Suspend()
+    static void RunStarts()
+    {
+        foreach (MonoBehaviour mb in sBehaviours.ToList())
         {
-            sSuspend++;
-            return new Resume();
-        }
-
-        class Resume : IDisposable
-        {
-            public void Dispose() { sSuspend--; }
-        }
-
-        internal static void Activate(GameObject go, bool unused) { Refresh(go); }
-
-        /// <summary>
-        /// Brings the behaviours of go's hierarchy (or the one component given) in line with their
-        /// active state: Awake on first activation, then OnEnable / OnDisable as they change.
-        /// </summary>
-        internal static void Refresh(GameObject go, Component only = null)
-        {
-            if (sSuspend > 0 || go.mIsAsset || go.mDestroyed)
+            if (!mb.mDestroyed && !mb.mStarted && mb.mAwoken && mb.isActiveAndEnabled)
             {
-                return;
+                mb.mStarted = true;
+                CallMessage(mb, "Start");
             }
-            bool active = go.activeInHierarchy;
-            foreach (Component c in only != null ? new List<Component> { only } : go.Components().ToList())
+        }
+    }
+
+    static void CallAll(string message)
+    {
+        foreach (MonoBehaviour mb in sBehaviours.ToList())
+        {
+            if (!mb.mDestroyed && mb.mStarted && mb.isActiveAndEnabled)
             {
-                if (!(c is MonoBehaviour mb) || mb.mDestroyed)
+                CallMessage(mb, message);
+            }
+        }
+    }
+
+    static MethodInfo FindMethod(Type type, string name, int args)
+    {
+        if (!sMethods.TryGetValue((type, name, args), out MethodInfo found))
+        {
+            for (Type t = type; t != null && found == null && t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == args && !m.IsGenericMethod);
+            }
+            sMethods[(type, name, args)] = found;
+        }
+        return found;
+    }
+
+    /// <summary>Calls a message method by name, also private; true when the behaviour has one.</summary>
+    internal static bool CallMessage(MonoBehaviour mb, string name, object arg = null, bool withArg = false)
+    {
+        MethodInfo m = (withArg ? FindMethod(mb.GetType(), name, 1) : null) ?? FindMethod(mb.GetType(), name, 0);
+        if (m == null)
+        {
+            return false;
+        }
+        try
+        {
+            object result = m.Invoke(mb, m.GetParameters().Length == 1 ? new[] { arg } : null);
+            if (result is IEnumerator routine)
+            {
+                StartCoroutine(mb, routine);
+            }
+        }
+        catch (TargetInvocationException e)
+        {
+            Report(e.InnerException);
+        }
+        catch (ArgumentException e)
+        {
+            Report(e);
+        }
+        return true;
+    }
+
+    internal static void Report(Exception e)
+    {
+        Exceptions.Add(e);
+        Debug.LogException(e);
+    }
+
+    internal static void Run(Action action)
+    {
+        try
+        {
+            action();
+        }
+        catch (Exception e)
+        {
+            Report(e);
+        }
+    }
+
+    #region Timers and Invoke
+
+    /// <summary>Runs action after delay seconds of game (or unscaled) time, unless owner is destroyed first.</summary>
+    internal static void Schedule(float delay, Action action, Object owner, bool unscaled)
+    {
+        sTimers.Add(new Timer { At = (unscaled ? Time.unscaledTime : Time.time) + delay, Action = action, Owner = owner, Unscaled = unscaled });
+    }
+
+    internal static void AddInvoke(MonoBehaviour mb, string method, float delay, float repeat)
+    {
+        sTimers.Add(new Timer { At = Time.time + delay, Repeat = repeat, Behaviour = mb, Method = method, Owner = mb });
+    }
+
+    internal static void CancelInvoke(MonoBehaviour mb, string method)
+    {
+        sTimers.RemoveAll(t => t.Behaviour == (object)mb && (method == null || t.Method == method));
+    }
+
+    internal static bool IsInvoking(MonoBehaviour mb, string method)
+    {
+        return sTimers.Any(t => t.Behaviour == (object)mb && (method == null || t.Method == method));
+    }
+
+    static void RunTimers()
+    {
+        foreach (Timer t in sTimers.Where(t => t.At <= (t.Unscaled ? Time.unscaledTime : Time.time)).OrderBy(t => t.At).ToList())
+        {
+            if (!sTimers.Contains(t))
+            {
+                continue;
+            }
+            if (t.Owner is object && t.Owner.mDestroyed)
+            {
+                sTimers.Remove(t);
+                continue;
+            }
+            if (t.Repeat > 0)
+            {
+                t.At += t.Repeat;
+            }
+            else
+            {
+                sTimers.Remove(t);
+            }
+            if (t.Behaviour is object)
+            {
+                if (FindMethod(t.Behaviour.GetType(), t.Method, 0) == null)
                 {
-                    continue;
+                    Debug.LogError("Trying to Invoke method: " + t.Behaviour.GetType().Name + "." + t.Method + " couldn't be called.");
                 }
-                if (active && !mb.mAwoken)
-                {
-                    mb.mAwoken = true;
-                    CallMessage(mb, "Awake");
-                }
-                bool want = active && mb.mEnabled && !mb.mDestroyed && go.activeInHierarchy;
-                if (want && !mb.mOnEnabled)
-                {
-                    mb.mOnEnabled = true;
-                    CallMessage(mb, "OnEnable");
-                }
-                else if (!want && mb.mOnEnabled)
-                {
-                    mb.mOnEnabled = false;
-                    CallMessage(mb, "OnDisable");
-                }
+                CallMessage(t.Behaviour, t.Method);
             }
-            if (only == null)
+            else
             {
-                foreach (Transform child in go.transform)
-                {
-                    Refresh(child.gameObject);
-                }
+                Run(t.Action);
             }
         }
+    }
 
-        static void RunStarts()
+    #endregion
+
+    #region Coroutines
+
+    internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine)
+    {
+        if (routine == null)
         {
-            foreach (MonoBehaviour mb in sBehaviours.ToList())
-            {
-                if (!mb.mDestroyed && !mb.mStarted && mb.mAwoken && mb.isActiveAndEnabled)
-                {
-                    mb.mStarted = true;
-                    CallMessage(mb, "Start");
-                }
-            }
+            return null;
         }
-
-        static void CallAll(string message)
+        if (!mb.gameObject.activeInHierarchy)
         {
-            foreach (MonoBehaviour mb in sBehaviours.ToList())
-            {
-                if (!mb.mDestroyed && mb.mStarted && mb.isActiveAndEnabled)
-                {
-                    CallMessage(mb, message);
-                }
-            }
+            Debug.LogError("Coroutine couldn't be started because the game object '" + mb.name + "' is inactive!");
+            return null;
         }
+        var co = new Coroutine { mOwner = mb, mRoot = routine };
+        co.mStack.Push(routine);
+        sCoroutines.Add(co);
+        Advance(co);
+        return co;
+    }
 
-        static MethodInfo FindMethod(Type type, string name, int args)
+    internal static void StopCoroutine(MonoBehaviour mb, Coroutine co, IEnumerator routine)
+    {
+        foreach (Coroutine c in sCoroutines.Where(c => c.mOwner == (object)mb && (co == null && routine == null || c == co || c.mRoot == routine)).ToList())
         {
-            if (!sMethods.TryGetValue((type, name, args), out MethodInfo found))
-            {
-                for (Type t = type; t != null && found == null && t != typeof(MonoBehaviour); t = t.BaseType)
-                {
-                    found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                        .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == args && !m.IsGenericMethod);
-                }
-                sMethods[(type, name, args)] = found;
-            }
-            return found;
+            c.mDone = true;
+            sCoroutines.Remove(c);
         }
+    }
 
-        /// <summary>Calls a message method by name, also private; true when the behaviour has one.</summary>
-        internal static bool CallMessage(MonoBehaviour mb, string name, object arg = null, bool withArg = false)
+    static void Advance(Coroutine co)
+    {
+        while (co.mStack.Count > 0)
         {
-            MethodInfo m = (withArg ? FindMethod(mb.GetType(), name, 1) : null) ?? FindMethod(mb.GetType(), name, 0);
-            if (m == null)
-            {
-                return false;
-            }
+            IEnumerator top = co.mStack.Peek();
+            bool moved;
             try
             {
-                object result = m.Invoke(mb, m.GetParameters().Length == 1 ? new[] { arg } : null);
-                if (result is IEnumerator routine)
-                {
-                    StartCoroutine(mb, routine);
-                }
-            }
-            catch (TargetInvocationException e)
-            {
-                Report(e.InnerException);
-            }
-            catch (ArgumentException e)
-            {
-                Report(e);
-            }
-            return true;
-        }
-
-        internal static void Report(Exception e)
-        {
-            Exceptions.Add(e);
-            Debug.LogException(e);
-        }
-
-        internal static void Run(Action action)
-        {
-            try
-            {
-                action();
+                moved = top.MoveNext();
             }
             catch (Exception e)
             {
                 Report(e);
+                moved = false;
+                co.mStack.Clear();
+            }
+            if (!moved)
+            {
+                if (co.mStack.Count > 0)
+                {
+                    co.mStack.Pop();
+                }
+                continue;
+            }
+            object wait = top.Current;
+            if (wait is IEnumerator nested)
+            {
+                co.mStack.Push(nested);
+                continue;
+            }
+            co.mWait = wait;
+            co.mResumeFrame = Time.frameCount + 1;
+            if (wait is WaitForSeconds ws)
+            {
+                co.mResumeAt = Time.time + ws.mSeconds;
+            }
+            else if (wait is WaitForSecondsRealtime wr)
+            {
+                co.mResumeAt = Time.unscaledTime + wr.mSeconds;
+            }
+            return;
+        }
+        co.mDone = true;
+        sCoroutines.Remove(co);
+    }
+
+    static bool Ready(Coroutine co)
+    {
+        switch (co.mWait)
+        {
+            case WaitForSeconds _:
+                return Time.time >= co.mResumeAt - 1e-5f;
+            case WaitForSecondsRealtime _:
+                return Time.unscaledTime >= co.mResumeAt - 1e-5f;
+            case AsyncOperation op:
+                return op.isDone;
+            case Coroutine inner:
+                return inner.mDone;
+            case WaitUntil until:
+                return until.mPredicate();
+            default:
+                return Time.frameCount >= co.mResumeFrame;
+        }
+    }
+
+    static void RunCoroutines()
+    {
+        foreach (Coroutine co in sCoroutines.ToList())
+        {
+            if (co.mDone)
+            {
+                continue;
+            }
+            if (co.mOwner.mDestroyed || !co.mOwner.gameObject.activeInHierarchy)
+            {
+                co.mDone = true;
+                sCoroutines.Remove(co);
+                continue;
+            }
+            if (Ready(co))
+            {
+                Advance(co);
             }
         }
+    }
 
-        #region Timers and Invoke
+    #endregion
 
-        /// <summary>Runs action after delay seconds of game (or unscaled) time, unless owner is destroyed first.</summary>
-        internal static void Schedule(float delay, Action action, Object owner, bool unscaled)
+    #region Destroy
+
+    internal static void QueueDestroy(Object obj)
+    {
+        if (!sDestroyQueue.Contains(obj))
         {
-            sTimers.Add(new Timer { At = (unscaled ? Time.unscaledTime : Time.time) + delay, Action = action, Owner = owner, Unscaled = unscaled });
+            sDestroyQueue.Add(obj);
         }
+    }
 
-        internal static void AddInvoke(MonoBehaviour mb, string method, float delay, float repeat)
+    internal static void DestroyNow(Object obj)
+    {
+        if (obj.mDestroyed)
         {
-            sTimers.Add(new Timer { At = Time.time + delay, Repeat = repeat, Behaviour = mb, Method = method, Owner = mb });
+            return;
         }
-
-        internal static void CancelInvoke(MonoBehaviour mb, string method)
+        if (obj is GameObject go)
         {
-            sTimers.RemoveAll(t => t.Behaviour == (object)mb && (method == null || t.Method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour mb, string method)
-        {
-            return sTimers.Any(t => t.Behaviour == (object)mb && (method == null || t.Method == method));
-        }
-
-        static void RunTimers()
-        {
-            foreach (Timer t in sTimers.Where(t => t.At <= (t.Unscaled ? Time.unscaledTime : Time.time)).OrderBy(t => t.At).ToList())
+            var behaviours = go.GetComponentsInChildren<MonoBehaviour>(true);
+            foreach (MonoBehaviour mb in behaviours.Where(b => b.mOnEnabled))
             {
-                if (!sTimers.Contains(t))
-                {
-                    continue;
-                }
-                if (t.Owner is object && t.Owner.mDestroyed)
-                {
-                    sTimers.Remove(t);
-                    continue;
-                }
-                if (t.Repeat > 0)
-                {
-                    t.At += t.Repeat;
-                }
-                else
-                {
-                    sTimers.Remove(t);
-                }
-                if (t.Behaviour is object)
-                {
-                    if (FindMethod(t.Behaviour.GetType(), t.Method, 0) == null)
-                    {
-                        Debug.LogError("Trying to Invoke method: " + t.Behaviour.GetType().Name + "." + t.Method + " couldn't be called.");
-                    }
-                    CallMessage(t.Behaviour, t.Method);
-                }
-                else
-                {
-                    Run(t.Action);
-                }
+                mb.mOnEnabled = false;
+                CallMessage(mb, "OnDisable");
             }
+            foreach (MonoBehaviour mb in behaviours.Where(b => b.mAwoken))
+            {
+                CallMessage(mb, "OnDestroy");
+            }
+            go.transform.mParent?.mChildren.Remove(go.transform);
+            go.transform.mParent = null;
+            MarkDestroyed(go);
         }
-
-        #endregion
-
-        #region Coroutines
-
-        internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine)
+        else if (obj is Component c && !(c is Transform))
         {
-            if (routine == null)
+            if (c is MonoBehaviour mb)
             {
-                return null;
-            }
-            if (!mb.gameObject.activeInHierarchy)
-            {
-                Debug.LogError("Coroutine couldn't be started because the game object '" + mb.name + "' is inactive!");
-                return null;
-            }
-            var co = new Coroutine { mOwner = mb, mRoot = routine };
-            co.mStack.Push(routine);
-            sCoroutines.Add(co);
-            Advance(co);
-            return co;
-        }
-
-        internal static void StopCoroutine(MonoBehaviour mb, Coroutine co, IEnumerator routine)
-        {
-            foreach (Coroutine c in sCoroutines.Where(c => c.mOwner == (object)mb && (co == null && routine == null || c == co || c.mRoot == routine)).ToList())
-            {
-                c.mDone = true;
-                sCoroutines.Remove(c);
-            }
-        }
-
-        static void Advance(Coroutine co)
-        {
-            while (co.mStack.Count > 0)
-            {
-                IEnumerator top = co.mStack.Peek();
-                bool moved;
-                try
-                {
-                    moved = top.MoveNext();
-                }
-                catch (Exception e)
-                {
-                    Report(e);
-                    moved = false;
-                    co.mStack.Clear();
-                }
-                if (!moved)
-                {
-                    if (co.mStack.Count > 0)
-                    {
-                        co.mStack.Pop();
-                    }
-                    continue;
-                }
-                object wait = top.Current;
-                if (wait is IEnumerator nested)
-                {
-                    co.mStack.Push(nested);
-                    continue;
-                }
-                co.mWait = wait;
-                co.mResumeFrame = Time.frameCount + 1;
-                if (wait is WaitForSeconds ws)
-                {
-                    co.mResumeAt = Time.time + ws.mSeconds;
-                }
-                else if (wait is WaitForSecondsRealtime wr)
-                {
-                    co.mResumeAt = Time.unscaledTime + wr.mSeconds;
-                }
-                return;
-            }
-            co.mDone = true;
-            sCoroutines.Remove(co);
-        }
-
-        static bool Ready(Coroutine co)
-        {
-            switch (co.mWait)
-            {
-                case WaitForSeconds _:
-                    return Time.time >= co.mResumeAt - 1e-5f;
-                case WaitForSecondsRealtime _:
-                    return Time.unscaledTime >= co.mResumeAt - 1e-5f;
-                case AsyncOperation op:
-                    return op.isDone;
-                case Coroutine inner:
-                    return inner.mDone;
-                case WaitUntil until:
-                    return until.mPredicate();
-                default:
-                    return Time.frameCount >= co.mResumeFrame;
-            }
-        }
-
-        static void RunCoroutines()
-        {
-            foreach (Coroutine co in sCoroutines.ToList())
-            {
-                if (co.mDone)
-                {
-                    continue;
-                }
-                if (co.mOwner.mDestroyed || !co.mOwner.gameObject.activeInHierarchy)
-                {
-                    co.mDone = true;
-                    sCoroutines.Remove(co);
-                    continue;
-                }
-                if (Ready(co))
-                {
-                    Advance(co);
-                }
-            }
-        }
-
-        #endregion
-
-        #region Destroy
-
-        internal static void QueueDestroy(Object obj)
-        {
-            if (!sDestroyQueue.Contains(obj))
-            {
-                sDestroyQueue.Add(obj);
-            }
-        }
-
-        internal static void DestroyNow(Object obj)
-        {
-            if (obj.mDestroyed)
-            {
-                return;
-            }
-            if (obj is GameObject go)
-            {
-                var behaviours = go.GetComponentsInChildren<MonoBehaviour>(true);
-                foreach (MonoBehaviour mb in behaviours.Where(b => b.mOnEnabled))
+                if (mb.mOnEnabled)
                 {
                     mb.mOnEnabled = false;
                     CallMessage(mb, "OnDisable");
                 }
-                foreach (MonoBehaviour mb in behaviours.Where(b => b.mAwoken))
+                if (mb.mAwoken)
                 {
                     CallMessage(mb, "OnDestroy");
                 }
-                go.transform.mParent?.mChildren.Remove(go.transform);
-                go.transform.mParent = null;
-                MarkDestroyed(go);
+                Forget(mb);
             }
-            else if (obj is Component c && !(c is Transform))
-            {
-                if (c is MonoBehaviour mb)
-                {
-                    if (mb.mOnEnabled)
-                    {
-                        mb.mOnEnabled = false;
-                        CallMessage(mb, "OnDisable");
-                    }
-                    if (mb.mAwoken)
-                    {
-                        CallMessage(mb, "OnDestroy");
-                    }
-                    Forget(mb);
-                }
-                c.gameObject?.RemoveComponent(c);
-                c.mDestroyed = true;
-            }
-            else if (!(obj is Component))
-            {
-                obj.mDestroyed = true;
-            }
+            c.gameObject?.RemoveComponent(c);
+            c.mDestroyed = true;
         }
-
-        static void MarkDestroyed(GameObject go)
+        else if (!(obj is Component))
         {
-            foreach (Transform child in go.transform)
-            {
-                MarkDestroyed(child.gameObject);
-            }
-            foreach (Component c in go.Components())
-            {
-                c.mDestroyed = true;
-                if (c is MonoBehaviour mb)
-                {
-                    Forget(mb);
-                }
-            }
-            go.mDestroyed = true;
-            sObjects.Remove(go);
+            obj.mDestroyed = true;
         }
-
-        static void Forget(MonoBehaviour mb)
-        {
-            sBehaviours.Remove(mb);
-            sTimers.RemoveAll(t => t.Behaviour == (object)mb);
-            foreach (Coroutine co in sCoroutines.Where(co => co.mOwner == (object)mb).ToList())
-            {
-                co.mDone = true;
-                sCoroutines.Remove(co);
-            }
-        }
-
-        #endregion
     }
 
-    public static class Time
+    static void MarkDestroyed(GameObject go)
     {
-        public static float time { get; private set; }
-        public static float deltaTime { get; private set; }
-        public static float unscaledTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
-        public static float fixedDeltaTime { get; set; } = 1f / 60f;
-        public static float timeScale { get; set; } = 1f;
-        public static int frameCount { get; private set; }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return time; } }
-
-        internal static void Advance(float delta)
+        foreach (Transform child in go.transform)
         {
-            frameCount++;
-            fixedDeltaTime = delta;
-            unscaledDeltaTime = delta;
-            unscaledTime += delta;
-            deltaTime = delta * timeScale;
-            time += deltaTime;
+            MarkDestroyed(child.gameObject);
         }
-
-        internal static void Reset()
+        foreach (Component c in go.Components())
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = 0;
-            timeScale = 1f;
-            frameCount = 0;
+            c.mDestroyed = true;
+            if (c is MonoBehaviour mb)
+            {
+                Forget(mb);
+            }
         }
+        go.mDestroyed = true;
+        sObjects.Remove(go);
     }
 
-    public enum KeyCode
+    static void Forget(MonoBehaviour mb)
     {
-        None, Backspace, Tab, Return, Escape, Space,
-        Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow, DownArrow, RightArrow, LeftArrow
+        sBehaviours.Remove(mb);
+        sTimers.RemoveAll(t => t.Behaviour == (object)mb);
+        foreach (Coroutine co in sCoroutines.Where(co => co.mOwner == (object)mb).ToList())
+        {
+            co.mDone = true;
+            sCoroutines.Remove(co);
+        }
     }
 
-    /// <summary>
-    /// Keys the player presses are down (and up) during the next frame only. PressKey is the
-    /// stand-in's entry for the player program and the tests.
-    /// </summary>
-    public static class Input
+    #endregion
+}
+
+public static class Time
+{
+    public static float time { get; private set; }
+    public static float deltaTime { get; private set; }
+    public static float unscaledTime { get; private set; }
+    public static float unscaledDeltaTime { get; private set; }
+    public static float fixedDeltaTime { get; set; } = 1f / 60f;
+    public static float timeScale { get; set; } = 1f;
+    public static int frameCount { get; private set; }
+    public static float realtimeSinceStartup { get { return unscaledTime; } }
+    public static float timeSinceLevelLoad { get { return time; } }
+
+    internal static void Advance(float delta)
     {
-        static readonly HashSet<string> sQueued = new HashSet<string>();
-        static readonly HashSet<string> sThisFrame = new HashSet<string>();
-
-        public static void PressKey(string key) { sQueued.Add(Normalize(key)); }
-
-        static string Normalize(string key)
-        {
-            key = key.Trim().ToLowerInvariant();
-            return key.Length == 6 && key.StartsWith("alpha") ? key.Substring(5) : key;
-        }
-
-        static string Name(KeyCode key) { return Normalize(key.ToString()); }
-
-        internal static void BeginFrame()
-        {
-            sThisFrame.Clear();
-            sThisFrame.UnionWith(sQueued);
-            sQueued.Clear();
-        }
-
-        internal static void Reset()
-        {
-            sQueued.Clear();
-            sThisFrame.Clear();
-        }
-
-        public static bool GetKeyDown(string name) { return sThisFrame.Contains(Normalize(name)); }
-        public static bool GetKeyDown(KeyCode key) { return sThisFrame.Contains(Name(key)); }
-        public static bool GetKeyUp(string name) { return GetKeyDown(name); }
-        public static bool GetKeyUp(KeyCode key) { return GetKeyDown(key); }
-        public static bool GetKey(string name) { return GetKeyDown(name); }
-        public static bool GetKey(KeyCode key) { return GetKeyDown(key); }
+        frameCount++;
+        fixedDeltaTime = delta;
+        unscaledDeltaTime = delta;
+        unscaledTime += delta;
+        deltaTime = delta * timeScale;
+        time += deltaTime;
     }
+
+    internal static void Reset()
+    {
+        time = deltaTime = unscaledTime = unscaledDeltaTime = 0;
+        timeScale = 1f;
+        frameCount = 0;
+    }
+}
+
+public enum KeyCode
+{
+    None, Backspace, Tab, Return, Escape, Space,
+    Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+    A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+    UpArrow, DownArrow, RightArrow, LeftArrow
+}
+
+/// <summary>
+/// Keys the player presses are down (and up) during the next frame only. PressKey is the
+/// stand-in's entry for the player program and the tests.
+/// </summary>
+public static class Input
+{
+    static readonly HashSet<string> sQueued = new HashSet<string>();
+    static readonly HashSet<string> sThisFrame = new HashSet<string>();
+
+    public static void PressKey(string key) { sQueued.Add(Normalize(key)); }
+
+    static string Normalize(string key)
+    {
+        key = key.Trim().ToLowerInvariant();
+        return key.Length == 6 && key.StartsWith("alpha") ? key.Substring(5) : key;
+    }
+
+    static string Name(KeyCode key) { return Normalize(key.ToString()); }
+
+    internal static void BeginFrame()
+    {
+        sThisFrame.Clear();
+        sThisFrame.UnionWith(sQueued);
+        sQueued.Clear();
+    }
+
+    internal static void Reset()
+    {
+        sQueued.Clear();
+        sThisFrame.Clear();
+    }
+
+    public static bool GetKeyDown(string name) { return sThisFrame.Contains(Normalize(name)); }
+    public static bool GetKeyDown(KeyCode key) { return sThisFrame.Contains(Name(key)); }
+    public static bool GetKeyUp(string name) { return GetKeyDown(name); }
+    public static bool GetKeyUp(KeyCode key) { return GetKeyDown(key); }
+    public static bool GetKey(string name) { return GetKeyDown(name); }
+    public static bool GetKey(KeyCode key) { return GetKeyDown(key); }
 }

@@ -9,327 +9,326 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 
-namespace UnityEngine
+namespace UnityEngine;
+
+public static class Debug
 {
-    public static class Debug
+    public static TextWriter Output = Console.Error;
+    public static readonly List<string> Lines = new List<string>();
+
+    static Debug()
     {
-        public static TextWriter Output = Console.Error;
-        public static readonly List<string> Lines = new List<string>();
-
-        static Debug()
-        {
-            Engine.OnReset += () => Lines.Clear();
-        }
-
-        static void Write(string kind, object message)
-        {
-            string line = kind + message;
-            Lines.Add(line);
-            if (Lines.Count > 5000)
-            {
-                Lines.RemoveRange(0, 1000);
-            }
-            Output?.WriteLine(line);
-        }
-
-        public static void Log(object message) { Write("", message); }
-        public static void LogWarning(object message) { Write("Warning: ", message); }
-        public static void LogError(object message) { Write("Error: ", message); }
-        public static void LogException(Exception e) { Write("Exception: ", e); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-        public static void DrawLine(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
-        public static void DrawRay(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
+        Engine.OnReset += () => Lines.Clear();
     }
 
-    public static class PlayerPrefs
+    static void Write(string kind, object message)
     {
-        static Dictionary<string, object> sValues;
-        static string sLoadedFrom;
-
-        static string FilePath { get { return Path.Combine(Application.persistentDataPath, "prefs.txt"); } }
-
-        static Dictionary<string, object> Values
+        string line = kind + message;
+        Lines.Add(line);
+        if (Lines.Count > 5000)
         {
-            get
+            Lines.RemoveRange(0, 1000);
+        }
+        Output?.WriteLine(line);
+    }
+
+    public static void Log(object message) { Write("", message); }
+    public static void LogWarning(object message) { Write("Warning: ", message); }
+    public static void LogError(object message) { Write("Error: ", message); }
+    public static void LogException(Exception e) { Write("Exception: ", e); }
+    public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
+    public static void DrawLine(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
+    public static void DrawRay(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
+}
+
+public static class PlayerPrefs
+{
+    static Dictionary<string, object> sValues;
+    static string sLoadedFrom;
+
+    static string FilePath { get { return Path.Combine(Application.persistentDataPath, "prefs.txt"); } }
+
+    static Dictionary<string, object> Values
+    {
+        get
+        {
+            if (sValues == null || sLoadedFrom != FilePath)
             {
-                if (sValues == null || sLoadedFrom != FilePath)
+                sLoadedFrom = FilePath;
+                sValues = new Dictionary<string, object>();
+                if (File.Exists(FilePath))
                 {
-                    sLoadedFrom = FilePath;
-                    sValues = new Dictionary<string, object>();
-                    if (File.Exists(FilePath))
+                    foreach (string[] p in File.ReadAllLines(FilePath).Select(l => l.Split('\t')).Where(p => p.Length == 3))
                     {
-                        foreach (string[] p in File.ReadAllLines(FilePath).Select(l => l.Split('\t')).Where(p => p.Length == 3))
-                        {
-                            string v = p[2].Replace("\\n", "\n").Replace("\\t", "\t").Replace("\\\\", "\\");
-                            sValues[p[0]] = p[1] == "i" ? int.Parse(v) : p[1] == "f" ? float.Parse(v, CultureInfo.InvariantCulture) : (object)v;
-                        }
+                        string v = p[2].Replace("\\n", "\n").Replace("\\t", "\t").Replace("\\\\", "\\");
+                        sValues[p[0]] = p[1] == "i" ? int.Parse(v) : p[1] == "f" ? float.Parse(v, CultureInfo.InvariantCulture) : (object)v;
                     }
                 }
-                return sValues;
             }
-        }
-
-        static T Get<T>(string key, T defaultValue) { return Values.TryGetValue(key, out object v) && v is T t ? t : defaultValue; }
-
-        public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
-        public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
-        public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
-        public static void SetInt(string key, int value) { Values[key] = value; }
-        public static void SetFloat(string key, float value) { Values[key] = value; }
-        public static void SetString(string key, string value) { Values[key] = value ?? ""; }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
-        }
-
-        public static void Save()
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
-            File.WriteAllLines(FilePath, Values.Select(kv => kv.Key + "\t" + (kv.Value is int ? "i" : kv.Value is float ? "f" : "s") + "\t"
-                + Convert.ToString(kv.Value, CultureInfo.InvariantCulture).Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\t", "\\t")));
+            return sValues;
         }
     }
 
-    public enum SystemLanguage { Chinese, ChineseSimplified, ChineseTraditional, English, French, German, Japanese, Korean, Spanish, Unknown }
+    static T Get<T>(string key, T defaultValue) { return Values.TryGetValue(key, out object v) && v is T t ? t : defaultValue; }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
+    public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
+    public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
+    public static void SetInt(string key, int value) { Values[key] = value; }
+    public static void SetFloat(string key, float value) { Values[key] = value; }
+    public static void SetString(string key, string value) { Values[key] = value ?? ""; }
+    public static bool HasKey(string key) { return Values.ContainsKey(key); }
+    public static void DeleteKey(string key) { Values.Remove(key); }
 
-    public enum RuntimePlatform { Android, IPhonePlayer, LinuxPlayer }
-
-    public static class Application
+    public static void DeleteAll()
     {
-        /// <summary>Settable in the stand-in so a test or the player can choose where saves go.</summary>
-        public static string persistentDataPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "persistent");
-        public static string streamingAssetsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static int targetFrameRate { get; set; } = -1;
-        public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        public static string version { get { return "1.0"; } }
-        public static void Quit() { PlayerPrefs.Save(); }
+        Values.Clear();
+        Save();
     }
 
-    public static class Screen
+    public static void Save()
     {
-        public static int width { get; set; } = 1080;
-        public static int height { get; set; } = 1920;
+        Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
+        File.WriteAllLines(FilePath, Values.Select(kv => kv.Key + "\t" + (kv.Value is int ? "i" : kv.Value is float ? "f" : "s") + "\t"
+            + Convert.ToString(kv.Value, CultureInfo.InvariantCulture).Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\t", "\\t")));
+    }
+}
+
+public enum SystemLanguage { Chinese, ChineseSimplified, ChineseTraditional, English, French, German, Japanese, Korean, Spanish, Unknown }
+
+public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
+public enum RuntimePlatform { Android, IPhonePlayer, LinuxPlayer }
+
+public static class Application
+{
+    /// <summary>Settable in the stand-in so a test or the player can choose where saves go.</summary>
+    public static string persistentDataPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "persistent");
+    public static string streamingAssetsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+    public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+    public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+    public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
+    public static int targetFrameRate { get; set; } = -1;
+    public static bool isPlaying { get { return true; } }
+    public static bool isEditor { get { return false; } }
+    public static string version { get { return "1.0"; } }
+    public static void Quit() { PlayerPrefs.Save(); }
+}
+
+public static class Screen
+{
+    public static int width { get; set; } = 1080;
+    public static int height { get; set; } = 1920;
+}
+
+public class Camera : Behaviour
+{
+    public bool orthographic;
+    public float orthographicSize = 5f;
+    public float fieldOfView = 60f;
+    public float nearClipPlane = 0.3f;
+    public float farClipPlane = 1000f;
+    public Color backgroundColor = Color.black;
+    public int depth;
+
+    public float aspect { get { return (float)Screen.width / Screen.height; } }
+
+    /// <summary>The first enabled camera on an active object tagged MainCamera.</summary>
+    public static Camera main
+    {
+        get { return Engine.AllObjects().Where(g => g.tag == "MainCamera" && g.activeInHierarchy).Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled); }
     }
 
-    public class Camera : Behaviour
+    /// <summary>Half the view's height at distance z: the orthographic size, or the frustum at z.</summary>
+    float HalfHeight(float z) { return orthographic ? orthographicSize : (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2) * z; }
+
+    public Vector3 WorldToViewportPoint(Vector3 p)
     {
-        public bool orthographic;
-        public float orthographicSize = 5f;
-        public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
-        public Color backgroundColor = Color.black;
-        public int depth;
-
-        public float aspect { get { return (float)Screen.width / Screen.height; } }
-
-        /// <summary>The first enabled camera on an active object tagged MainCamera.</summary>
-        public static Camera main
+        Vector3 local = Quaternion.Inverse(transform.rotation) * (p - transform.position);
+        float h = HalfHeight(local.z);
+        if (h == 0)
         {
-            get { return Engine.AllObjects().Where(g => g.tag == "MainCamera" && g.activeInHierarchy).Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled); }
+            return new Vector3(0.5f, 0.5f, local.z);
         }
+        return new Vector3(local.x / (2 * h * aspect) + 0.5f, local.y / (2 * h) + 0.5f, local.z);
+    }
 
-        /// <summary>Half the view's height at distance z: the orthographic size, or the frustum at z.</summary>
-        float HalfHeight(float z) { return orthographic ? orthographicSize : (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2) * z; }
+    public Vector3 ViewportToWorldPoint(Vector3 v)
+    {
+        float h = HalfHeight(v.z);
+        var local = new Vector3((v.x - 0.5f) * 2 * h * aspect, (v.y - 0.5f) * 2 * h, v.z);
+        return transform.position + transform.rotation * local;
+    }
 
-        public Vector3 WorldToViewportPoint(Vector3 p)
+    public Vector3 WorldToScreenPoint(Vector3 p)
+    {
+        Vector3 v = WorldToViewportPoint(p);
+        return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
+    }
+
+    public Vector3 ScreenToWorldPoint(Vector3 p) { return ViewportToWorldPoint(new Vector3(p.x / Screen.width, p.y / Screen.height, p.z)); }
+}
+
+/// <summary>
+/// Plays clips of events only: Play(clip) sends the clip's events in order, one every 0.2 s of
+/// game time, as SendMessage(Function, arg). Clips come from the prefab
+/// (Animator(clip=Function:arg|Function ...)).
+/// </summary>
+public class Animator : Behaviour, IPrefabValues
+{
+    Dictionary<string, string> mClips = new Dictionary<string, string>();
+    [NonSerialized] int mGeneration;
+    public float speed = 1f;
+
+    public string CurrentClip { get; private set; }
+
+    void IPrefabValues.SetPrefabValue(string key, string value) { mClips[key] = value; }
+
+    public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
+    {
+        CurrentClip = stateName;
+        int generation = ++mGeneration;
+        if (!mClips.TryGetValue(stateName, out string events) || events == "")
         {
-            Vector3 local = Quaternion.Inverse(transform.rotation) * (p - transform.position);
-            float h = HalfHeight(local.z);
-            if (h == 0)
+            return;
+        }
+        string[] list = events.Split('|');
+        for (int i = 0; i < list.Length; i++)
+        {
+            string[] e = list[i].Split(new[] { ':' }, 2);
+            Engine.Schedule(0.2f * (i + 1), () =>
             {
-                return new Vector3(0.5f, 0.5f, local.z);
-            }
-            return new Vector3(local.x / (2 * h * aspect) + 0.5f, local.y / (2 * h) + 0.5f, local.z);
-        }
-
-        public Vector3 ViewportToWorldPoint(Vector3 v)
-        {
-            float h = HalfHeight(v.z);
-            var local = new Vector3((v.x - 0.5f) * 2 * h * aspect, (v.y - 0.5f) * 2 * h, v.z);
-            return transform.position + transform.rotation * local;
-        }
-
-        public Vector3 WorldToScreenPoint(Vector3 p)
-        {
-            Vector3 v = WorldToViewportPoint(p);
-            return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
-        }
-
-        public Vector3 ScreenToWorldPoint(Vector3 p) { return ViewportToWorldPoint(new Vector3(p.x / Screen.width, p.y / Screen.height, p.z)); }
-    }
-
-    /// <summary>
-    /// Plays clips of events only: Play(clip) sends the clip's events in order, one every 0.2 s of
-    /// game time, as SendMessage(Function, arg). Clips come from the prefab
-    /// (Animator(clip=Function:arg|Function ...)).
-    /// </summary>
-    public class Animator : Behaviour, IPrefabValues
-    {
-        Dictionary<string, string> mClips = new Dictionary<string, string>();
-        [NonSerialized] int mGeneration;
-        public float speed = 1f;
-
-        public string CurrentClip { get; private set; }
-
-        void IPrefabValues.SetPrefabValue(string key, string value) { mClips[key] = value; }
-
-        public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
-        {
-            CurrentClip = stateName;
-            int generation = ++mGeneration;
-            if (!mClips.TryGetValue(stateName, out string events) || events == "")
-            {
-                return;
-            }
-            string[] list = events.Split('|');
-            for (int i = 0; i < list.Length; i++)
-            {
-                string[] e = list[i].Split(new[] { ':' }, 2);
-                Engine.Schedule(0.2f * (i + 1), () =>
+                if (generation == mGeneration && isActiveAndEnabled)
                 {
-                    if (generation == mGeneration && isActiveAndEnabled)
-                    {
-                        gameObject.SendMessage(e[0], e.Length > 1 ? e[1] : null);
-                    }
-                }, this, false);
-            }
+                    gameObject.SendMessage(e[0], e.Length > 1 ? e[1] : null);
+                }
+            }, this, false);
         }
-
-        public void SetTrigger(string name) { }
-        public void SetBool(string name, bool value) { }
-        public void SetFloat(string name, float value) { }
-        public void SetInteger(string name, int value) { }
     }
 
-    public class ParticleSystem : Component
+    public void SetTrigger(string name) { }
+    public void SetBool(string name, bool value) { }
+    public void SetFloat(string name, float value) { }
+    public void SetInteger(string name, int value) { }
+}
+
+public class ParticleSystem : Component
+{
+    public bool isPlaying { get; private set; }
+    public void Play() { isPlaying = true; }
+    public void Play(bool withChildren) { isPlaying = true; }
+    public void Stop() { isPlaying = false; }
+    public void Clear() { }
+}
+
+public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+
+/// <summary>Moved by its velocity each fixed step unless kinematic; no gravity, collisions or solver.</summary>
+public class Rigidbody : Component
+{
+    public Vector3 velocity;
+    public Vector3 angularVelocity;
+    public bool isKinematic;
+    public bool useGravity = true;
+    public float mass = 1f;
+    public float drag;
+
+    public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
     {
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
-        public void Play(bool withChildren) { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
-        public void Clear() { }
-    }
-
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-
-    /// <summary>Moved by its velocity each fixed step unless kinematic; no gravity, collisions or solver.</summary>
-    public class Rigidbody : Component
-    {
-        public Vector3 velocity;
-        public Vector3 angularVelocity;
-        public bool isKinematic;
-        public bool useGravity = true;
-        public float mass = 1f;
-        public float drag;
-
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        switch (mode)
         {
-            switch (mode)
-            {
-                case ForceMode.Impulse: velocity += force / mass; break;
-                case ForceMode.VelocityChange: velocity += force; break;
-                case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
-                default: velocity += force / mass * Time.fixedDeltaTime; break;
-            }
+            case ForceMode.Impulse: velocity += force / mass; break;
+            case ForceMode.VelocityChange: velocity += force; break;
+            case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
+            default: velocity += force / mass * Time.fixedDeltaTime; break;
         }
+    }
 
-        public void MovePosition(Vector3 p) { transform.position = p; }
+    public void MovePosition(Vector3 p) { transform.position = p; }
 
-        internal void Step(float dt)
+    internal void Step(float dt)
+    {
+        if (!isKinematic)
         {
-            if (!isKinematic)
-            {
-                transform.position += velocity * dt;
-            }
+            transform.position += velocity * dt;
         }
     }
+}
 
-    public class AudioClip : Object { }
-    public class Texture : Object { }
-    public class Texture2D : Texture { }
-    public class Sprite : Object { }
+public class AudioClip : Object { }
+public class Texture : Object { }
+public class Texture2D : Texture { }
+public class Sprite : Object { }
 
-    public class Material : Object
+public class Material : Object
+{
+    public Color color = Color.white;
+}
+
+public class Renderer : Component
+{
+    public bool enabled = true;
+    public Material sharedMaterial = new Material();
+    [NonSerialized] Material mMaterial;
+
+    /// <summary>This renderer's own copy of the shared material, made on first use as in Unity.</summary>
+    public Material material
     {
-        public Color color = Color.white;
+        get { return mMaterial ?? (mMaterial = new Material { color = sharedMaterial.color, name = sharedMaterial.name }); }
+        set { mMaterial = value; }
     }
+}
 
-    public class Renderer : Component
+public class MeshRenderer : Renderer { }
+
+public class SpriteRenderer : Renderer
+{
+    public Sprite sprite;
+    public Color color = Color.white;
+}
+
+public class AudioListener : Behaviour
+{
+    public static float volume = 1f;
+}
+
+public class AudioSource : Behaviour
+{
+    public AudioClip clip;
+    public bool loop;
+    public float volume = 1f;
+    public bool mute;
+    public bool playOnAwake;
+    public bool isPlaying { get; private set; }
+
+    public void Play() { isPlaying = clip != null; }
+    public void Play(ulong delay) { Play(); }
+    public void PlayDelayed(float delay) { Play(); }
+    public void Stop() { isPlaying = false; }
+    public void Pause() { isPlaying = false; }
+    public void PlayOneShot(AudioClip c, float volumeScale = 1f) { }
+}
+
+public static class ScreenCapture
+{
+    static readonly byte[] sBlankPng = System.Convert.FromBase64String(
+        "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8/5+hHgAHggJ/PchI7wAAAABJRU5ErkJggg==");
+
+    public static void CaptureScreenshot(string filename)
     {
-        public bool enabled = true;
-        public Material sharedMaterial = new Material();
-        [NonSerialized] Material mMaterial;
-
-        /// <summary>This renderer's own copy of the shared material, made on first use as in Unity.</summary>
-        public Material material
-        {
-            get { return mMaterial ?? (mMaterial = new Material { color = sharedMaterial.color, name = sharedMaterial.name }); }
-            set { mMaterial = value; }
-        }
+        Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(filename)));
+        File.WriteAllBytes(filename, sBlankPng);
     }
+}
 
-    public class MeshRenderer : Renderer { }
+public static class RemoteSettings
+{
+    /// <summary>The remote values; empty unless a test or the player sets some.</summary>
+    public static readonly Dictionary<string, object> Values = new Dictionary<string, object>();
 
-    public class SpriteRenderer : Renderer
-    {
-        public Sprite sprite;
-        public Color color = Color.white;
-    }
-
-    public class AudioListener : Behaviour
-    {
-        public static float volume = 1f;
-    }
-
-    public class AudioSource : Behaviour
-    {
-        public AudioClip clip;
-        public bool loop;
-        public float volume = 1f;
-        public bool mute;
-        public bool playOnAwake;
-        public bool isPlaying { get; private set; }
-
-        public void Play() { isPlaying = clip != null; }
-        public void Play(ulong delay) { Play(); }
-        public void PlayDelayed(float delay) { Play(); }
-        public void Stop() { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
-        public void PlayOneShot(AudioClip c, float volumeScale = 1f) { }
-    }
-
-    public static class ScreenCapture
-    {
-        static readonly byte[] sBlankPng = System.Convert.FromBase64String(
-            "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8/5+hHgAHggJ/PchI7wAAAABJRU5ErkJggg==");
-
-        public static void CaptureScreenshot(string filename)
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(filename)));
-            File.WriteAllBytes(filename, sBlankPng);
-        }
-    }
-
-    public static class RemoteSettings
-    {
-        /// <summary>The remote values; empty unless a test or the player sets some.</summary>
-        public static readonly Dictionary<string, object> Values = new Dictionary<string, object>();
-
-        static T Get<T>(string key, T defaultValue) { return Values.TryGetValue(key, out object v) && v is T t ? t : defaultValue; }
-        public static bool GetBool(string key, bool defaultValue = false) { return Get(key, defaultValue); }
-        public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
-        public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
-        public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
-    }
+    static T Get<T>(string key, T defaultValue) { return Values.TryGetValue(key, out object v) && v is T t ? t : defaultValue; }
+    public static bool GetBool(string key, bool defaultValue = false) { return Get(key, defaultValue); }
+    public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
+    public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
+    public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
 }

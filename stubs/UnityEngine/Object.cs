@@ -6,253 +6,252 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 
-namespace UnityEngine
+namespace UnityEngine;
+
+public class Object
 {
-    public class Object
+    string mName = "";
+    internal bool mDestroyed;
+
+    public string name
     {
-        string mName = "";
-        internal bool mDestroyed;
+        get { return GetName(); }
+        set { SetName(value); }
+    }
 
-        public string name
+    protected virtual string GetName() { return mName; }
+    protected virtual void SetName(string value) { mName = value; }
+
+    public override string ToString() { return name + " (" + GetType().Name + ")"; }
+
+    static bool IsNull(Object o) { return o is null || o.mDestroyed; }
+
+    public static implicit operator bool(Object o) { return !IsNull(o); }
+
+    public static bool operator ==(Object x, Object y)
+    {
+        bool xn = IsNull(x), yn = IsNull(y);
+        return xn || yn ? xn && yn : ReferenceEquals(x, y);
+    }
+
+    public static bool operator !=(Object x, Object y) { return !(x == y); }
+    public override bool Equals(object o) { return o is Object u ? this == u : o == null && IsNull(this); }
+    public override int GetHashCode() { return base.GetHashCode(); }
+
+    public static void Destroy(Object obj, float t = 0f)
+    {
+        if (IsNull(obj))
         {
-            get { return GetName(); }
-            set { SetName(value); }
+            return;
         }
-
-        protected virtual string GetName() { return mName; }
-        protected virtual void SetName(string value) { mName = value; }
-
-        public override string ToString() { return name + " (" + GetType().Name + ")"; }
-
-        static bool IsNull(Object o) { return o is null || o.mDestroyed; }
-
-        public static implicit operator bool(Object o) { return !IsNull(o); }
-
-        public static bool operator ==(Object x, Object y)
+        if (t > 0)
         {
-            bool xn = IsNull(x), yn = IsNull(y);
-            return xn || yn ? xn && yn : ReferenceEquals(x, y);
+            Engine.Schedule(t, () => Destroy(obj), null, false);
+            return;
         }
+        Engine.QueueDestroy(obj);
+    }
 
-        public static bool operator !=(Object x, Object y) { return !(x == y); }
-        public override bool Equals(object o) { return o is Object u ? this == u : o == null && IsNull(this); }
-        public override int GetHashCode() { return base.GetHashCode(); }
-
-        public static void Destroy(Object obj, float t = 0f)
+    public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false)
+    {
+        if (!IsNull(obj))
         {
-            if (IsNull(obj))
-            {
-                return;
-            }
-            if (t > 0)
-            {
-                Engine.Schedule(t, () => Destroy(obj), null, false);
-                return;
-            }
-            Engine.QueueDestroy(obj);
+            Engine.DestroyNow(obj);
         }
+    }
 
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false)
+    public static void DontDestroyOnLoad(Object target)
+    {
+        GameObject go = target as GameObject ?? (target as Component)?.gameObject;
+        if (go != null)
         {
-            if (!IsNull(obj))
-            {
-                Engine.DestroyNow(obj);
-            }
+            go.transform.root.gameObject.SetScene(Engine.DontDestroyScene);
         }
+    }
 
-        public static void DontDestroyOnLoad(Object target)
+    public static Object[] FindObjectsOfType(Type type)
+    {
+        var found = Engine.AllObjects().Where(go => go.activeInHierarchy)
+            .SelectMany(go => go.Components()).Where(c => type.IsInstanceOfType(c)
+            && (!(c is Behaviour b) || b.enabled)).ToList();
+        Array result = Array.CreateInstance(type, found.Count);
+        for (int i = 0; i < found.Count; i++)
         {
-            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go != null)
-            {
-                go.transform.root.gameObject.SetScene(Engine.DontDestroyScene);
-            }
+            result.SetValue(found[i], i);
         }
+        return (Object[])result;
+    }
 
-        public static Object[] FindObjectsOfType(Type type)
+    public static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }
+    public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
+
+    public static T Instantiate<T>(T original) where T : Object { return (T)Copy(original, null, null, null); }
+    public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Copy(original, parent, null, null); }
+    public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Copy(original, parent, null, null); }
+    public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Copy(original, null, position, rotation); }
+    public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Copy(original, parent, position, rotation); }
+    public static Object Instantiate(Object original, Transform parent) { return Copy(original, parent, null, null); }
+
+    /// <summary>
+    /// Copies the hierarchy of a GameObject (or of a component's GameObject) with each component's
+    /// serialized fields; references into the copied hierarchy point at the copies. Awake and
+    /// OnEnable run on the copies once the whole hierarchy exists.
+    /// </summary>
+    static Object Copy(Object original, Transform parent, Vector3? position, Quaternion? rotation)
+    {
+        if (IsNull(original))
         {
-            var found = Engine.AllObjects().Where(go => go.activeInHierarchy)
-                .SelectMany(go => go.Components()).Where(c => type.IsInstanceOfType(c)
-                && (!(c is Behaviour b) || b.enabled)).ToList();
-            Array result = Array.CreateInstance(type, found.Count);
-            for (int i = 0; i < found.Count; i++)
-            {
-                result.SetValue(found[i], i);
-            }
-            return (Object[])result;
+            throw new ArgumentException("The Object you want to instantiate is null.");
         }
-
-        public static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }
-        public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
-
-        public static T Instantiate<T>(T original) where T : Object { return (T)Copy(original, null, null, null); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Copy(original, parent, null, null); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Copy(original, parent, null, null); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Copy(original, null, position, rotation); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Copy(original, parent, position, rotation); }
-        public static Object Instantiate(Object original, Transform parent) { return Copy(original, parent, null, null); }
-
-        /// <summary>
-        /// Copies the hierarchy of a GameObject (or of a component's GameObject) with each component's
-        /// serialized fields; references into the copied hierarchy point at the copies. Awake and
-        /// OnEnable run on the copies once the whole hierarchy exists.
-        /// </summary>
-        static Object Copy(Object original, Transform parent, Vector3? position, Quaternion? rotation)
+        if (original is ScriptableObject so)
         {
-            if (IsNull(original))
+            var clone = (ScriptableObject)Activator.CreateInstance(so.GetType());
+            CopyFields(so, clone, new Dictionary<Object, Object>());
+            clone.name = so.name + "(Clone)";
+            return clone;
+        }
+        GameObject source = original as GameObject ?? ((Component)original).gameObject;
+        var map = new Dictionary<Object, Object>();
+        GameObject copy;
+        using (Engine.Suspend())
+        {
+            copy = CopyTree(source, map);
+            foreach (var pair in map.ToList())
             {
-                throw new ArgumentException("The Object you want to instantiate is null.");
-            }
-            if (original is ScriptableObject so)
-            {
-                var clone = (ScriptableObject)Activator.CreateInstance(so.GetType());
-                CopyFields(so, clone, new Dictionary<Object, Object>());
-                clone.name = so.name + "(Clone)";
-                return clone;
-            }
-            GameObject source = original as GameObject ?? ((Component)original).gameObject;
-            var map = new Dictionary<Object, Object>();
-            GameObject copy;
-            using (Engine.Suspend())
-            {
-                copy = CopyTree(source, map);
-                foreach (var pair in map.ToList())
+                if (pair.Key is Component c && !(c is Transform))
                 {
-                    if (pair.Key is Component c && !(c is Transform))
-                    {
-                        CopyFields(c, pair.Value, map);
-                    }
-                }
-                copy.name = source.name + "(Clone)";
-                copy.transform.SetParent(parent, false);
-                if (position.HasValue)
-                {
-                    copy.transform.position = position.Value;
-                    copy.transform.rotation = rotation.Value;
+                    CopyFields(c, pair.Value, map);
                 }
             }
-            Engine.Activate(copy, true);
-            return map[original];
-        }
-
-        static GameObject CopyTree(GameObject source, Dictionary<Object, Object> map)
-        {
-            var go = new GameObject(source.name);
-            go.tag = source.tag;
-            go.SetActiveRaw(source.activeSelf);
-            map[source] = go;
-            foreach (Component c in source.Components().ToList())
+            copy.name = source.name + "(Clone)";
+            copy.transform.SetParent(parent, false);
+            if (position.HasValue)
             {
-                Component cc = c is Transform ? (c is RectTransform ? go.AddComponent<RectTransform>() : go.transform) : go.AddComponent(c.GetType());
-                map[c] = cc;
-                if (c is Transform t)
-                {
-                    CopyFields(t, cc, map);
-                }
-            }
-            foreach (Transform child in source.transform)
-            {
-                GameObject cg = CopyTree(child.gameObject, map);
-                cg.transform.SetParent(go.transform, false);
-            }
-            return go;
-        }
-
-        internal static void CopyFields(object from, object to, Dictionary<Object, Object> map)
-        {
-            Assembly stubs = typeof(Object).Assembly;
-            for (Type t = from.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Object); t = t.BaseType)
-            {
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    bool serialized = t.Assembly == stubs || f.IsPublic || f.IsDefined(typeof(SerializeField));
-                    if (!serialized || f.IsInitOnly || f.IsNotSerialized)
-                    {
-                        continue;
-                    }
-                    object value = f.GetValue(from);
-                    if (TryCopyValue(f.FieldType, value, map, t.Assembly == stubs, out object copied))
-                    {
-                        f.SetValue(to, copied);
-                    }
-                }
-            }
-            if (from is Behaviour b)
-            {
-                ((Behaviour)to).mEnabled = b.mEnabled;
+                copy.transform.position = position.Value;
+                copy.transform.rotation = rotation.Value;
             }
         }
+        Engine.Activate(copy, true);
+        return map[original];
+    }
 
-        static bool TryCopyValue(Type type, object value, Dictionary<Object, Object> map, bool engineField, out object copied)
+    static GameObject CopyTree(GameObject source, Dictionary<Object, Object> map)
+    {
+        var go = new GameObject(source.name);
+        go.tag = source.tag;
+        go.SetActiveRaw(source.activeSelf);
+        map[source] = go;
+        foreach (Component c in source.Components().ToList())
         {
-            copied = value;
-            if (typeof(Delegate).IsAssignableFrom(type) || typeof(Events.UnityEventBase).IsAssignableFrom(type))
+            Component cc = c is Transform ? (c is RectTransform ? go.AddComponent<RectTransform>() : go.transform) : go.AddComponent(c.GetType());
+            map[c] = cc;
+            if (c is Transform t)
             {
-                return false;
+                CopyFields(t, cc, map);
             }
-            if (typeof(Object).IsAssignableFrom(type))
+        }
+        foreach (Transform child in source.transform)
+        {
+            GameObject cg = CopyTree(child.gameObject, map);
+            cg.transform.SetParent(go.transform, false);
+        }
+        return go;
+    }
+
+    internal static void CopyFields(object from, object to, Dictionary<Object, Object> map)
+    {
+        Assembly stubs = typeof(Object).Assembly;
+        for (Type t = from.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Object); t = t.BaseType)
+        {
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                if (value is Object o && map.TryGetValue(o, out Object mapped))
+                bool serialized = t.Assembly == stubs || f.IsPublic || f.IsDefined(typeof(SerializeField));
+                if (!serialized || f.IsInitOnly || f.IsNotSerialized)
                 {
-                    copied = mapped;
+                    continue;
                 }
+                object value = f.GetValue(from);
+                if (TryCopyValue(f.FieldType, value, map, t.Assembly == stubs, out object copied))
+                {
+                    f.SetValue(to, copied);
+                }
+            }
+        }
+        if (from is Behaviour b)
+        {
+            ((Behaviour)to).mEnabled = b.mEnabled;
+        }
+    }
+
+    static bool TryCopyValue(Type type, object value, Dictionary<Object, Object> map, bool engineField, out object copied)
+    {
+        copied = value;
+        if (typeof(Delegate).IsAssignableFrom(type) || typeof(Events.UnityEventBase).IsAssignableFrom(type))
+        {
+            return false;
+        }
+        if (typeof(Object).IsAssignableFrom(type))
+        {
+            if (value is Object o && map.TryGetValue(o, out Object mapped))
+            {
+                copied = mapped;
+            }
+            return true;
+        }
+        if (type.IsPrimitive || type.IsEnum || type == typeof(string) || type.IsValueType)
+        {
+            return true;
+        }
+        Type element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
+        if (element != null && (typeof(Object).IsAssignableFrom(element) || element.IsValueType || element == typeof(string)))
+        {
+            if (value == null)
+            {
                 return true;
             }
-            if (type.IsPrimitive || type.IsEnum || type == typeof(string) || type.IsValueType)
+            var items = ((IEnumerable)value).Cast<object>().Select(v => v is Object o && map.TryGetValue(o, out Object m) ? m : v).ToList();
+            if (type.IsArray)
             {
-                return true;
+                Array arr = Array.CreateInstance(element, items.Count);
+                for (int i = 0; i < items.Count; i++)
+                {
+                    arr.SetValue(items[i], i);
+                }
+                copied = arr;
             }
-            Type element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
-            if (element != null && (typeof(Object).IsAssignableFrom(element) || element.IsValueType || element == typeof(string)))
+            else
             {
-                if (value == null)
-                {
-                    return true;
-                }
-                var items = ((IEnumerable)value).Cast<object>().Select(v => v is Object o && map.TryGetValue(o, out Object m) ? m : v).ToList();
-                if (type.IsArray)
-                {
-                    Array arr = Array.CreateInstance(element, items.Count);
-                    for (int i = 0; i < items.Count; i++)
-                    {
-                        arr.SetValue(items[i], i);
-                    }
-                    copied = arr;
-                }
-                else
-                {
-                    var list = (IList)Activator.CreateInstance(type);
-                    items.ForEach(v => list.Add(v));
-                    copied = list;
-                }
-                return true;
+                var list = (IList)Activator.CreateInstance(type);
+                items.ForEach(v => list.Add(v));
+                copied = list;
             }
-            return engineField;
+            return true;
         }
+        return engineField;
     }
-
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject, new() { return new T(); }
-        public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Activator.CreateInstance(type); }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public class SerializeField : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public class HeaderAttribute : Attribute
-    {
-        public HeaderAttribute(string header) { }
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public class CreateAssetMenuAttribute : Attribute
-    {
-        public string menuName;
-        public string fileName;
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public class ExecuteInEditMode : Attribute { }
 }
+
+public class ScriptableObject : Object
+{
+    public static T CreateInstance<T>() where T : ScriptableObject, new() { return new T(); }
+    public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Activator.CreateInstance(type); }
+}
+
+[AttributeUsage(AttributeTargets.Field)]
+public class SerializeField : Attribute { }
+
+[AttributeUsage(AttributeTargets.Field)]
+public class HeaderAttribute : Attribute
+{
+    public HeaderAttribute(string header) { }
+}
+
+[AttributeUsage(AttributeTargets.Class)]
+public class CreateAssetMenuAttribute : Attribute
+{
+    public string menuName;
+    public string fileName;
+}
+
+[AttributeUsage(AttributeTargets.Class)]
+public class ExecuteInEditMode : Attribute { }

@@ -5,86 +5,85 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace UnityEngine.SceneManagement
-{
-    public enum LoadSceneMode { Single, Additive }
+namespace UnityEngine.SceneManagement;
 
-    public struct Scene
+public enum LoadSceneMode { Single, Additive }
+
+public struct Scene
+{
+    public string name { get; internal set; }
+    public int handle { get; internal set; }
+    public bool isLoaded { get { return handle != 0; } }
+    public bool IsValid() { return handle != 0; }
+}
+
+public static class SceneManager
+{
+    static readonly Dictionary<string, Action> sBuilders = new Dictionary<string, Action>();
+    static readonly List<(string name, LoadSceneMode mode, AsyncOperation op)> sPending = new List<(string, LoadSceneMode, AsyncOperation)>();
+    static Scene sActive;
+    static int sHandles;
+
+    public static event Action<Scene, LoadSceneMode> sceneLoaded;
+
+    static SceneManager()
     {
-        public string name { get; internal set; }
-        public int handle { get; internal set; }
-        public bool isLoaded { get { return handle != 0; } }
-        public bool IsValid() { return handle != 0; }
+        Engine.OnReset += () =>
+        {
+            sPending.Clear();
+            sActive = default;
+        };
     }
 
-    public static class SceneManager
+    /// <summary>Stand-in entry: the code that builds the scene of this name.</summary>
+    public static void RegisterScene(string name, Action builder) { sBuilders[name] = builder; }
+
+    public static Scene GetActiveScene() { return sActive; }
+
+    public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
     {
-        static readonly Dictionary<string, Action> sBuilders = new Dictionary<string, Action>();
-        static readonly List<(string name, LoadSceneMode mode, AsyncOperation op)> sPending = new List<(string, LoadSceneMode, AsyncOperation)>();
-        static Scene sActive;
-        static int sHandles;
+        Check(sceneName);
+        sPending.Add((sceneName, mode, null));
+    }
 
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
+    public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
+    {
+        Check(sceneName);
+        var op = new AsyncOperation();
+        sPending.Add((sceneName, mode, op));
+        return op;
+    }
 
-        static SceneManager()
+    static void Check(string sceneName)
+    {
+        if (!sBuilders.ContainsKey(sceneName))
         {
-            Engine.OnReset += () =>
+            throw new ArgumentException("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings");
+        }
+    }
+
+    internal static void ProcessPending()
+    {
+        while (sPending.Count > 0)
+        {
+            var (name, mode, op) = sPending[0];
+            sPending.RemoveAt(0);
+            var scene = new Scene { name = name, handle = ++sHandles };
+            int saved = Engine.CurrentScene;
+            if (mode == LoadSceneMode.Single)
             {
-                sPending.Clear();
-                sActive = default;
-            };
-        }
-
-        /// <summary>Stand-in entry: the code that builds the scene of this name.</summary>
-        public static void RegisterScene(string name, Action builder) { sBuilders[name] = builder; }
-
-        public static Scene GetActiveScene() { return sActive; }
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            Check(sceneName);
-            sPending.Add((sceneName, mode, null));
-        }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            Check(sceneName);
-            var op = new AsyncOperation();
-            sPending.Add((sceneName, mode, op));
-            return op;
-        }
-
-        static void Check(string sceneName)
-        {
-            if (!sBuilders.ContainsKey(sceneName))
-            {
-                throw new ArgumentException("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings");
-            }
-        }
-
-        internal static void ProcessPending()
-        {
-            while (sPending.Count > 0)
-            {
-                var (name, mode, op) = sPending[0];
-                sPending.RemoveAt(0);
-                var scene = new Scene { name = name, handle = ++sHandles };
-                int saved = Engine.CurrentScene;
-                if (mode == LoadSceneMode.Single)
+                foreach (GameObject go in Engine.AllObjects().Where(g => g.transform.parent == null && g.mScene != Engine.DontDestroyScene))
                 {
-                    foreach (GameObject go in Engine.AllObjects().Where(g => g.transform.parent == null && g.mScene != Engine.DontDestroyScene))
-                    {
-                        Engine.DestroyNow(go);
-                    }
-                    sActive = scene;
-                    saved = scene.handle;
+                    Engine.DestroyNow(go);
                 }
-                Engine.CurrentScene = scene.handle;
-                Engine.Run(sBuilders[name]);
-                Engine.CurrentScene = saved;
-                op?.Complete();
-                sceneLoaded?.Invoke(scene, mode);
+                sActive = scene;
+                saved = scene.handle;
             }
+            Engine.CurrentScene = scene.handle;
+            Engine.Run(sBuilders[name]);
+            Engine.CurrentScene = saved;
+            op?.Complete();
+            sceneLoaded?.Invoke(scene, mode);
         }
     }
 }

@@ -4,179 +4,178 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-namespace UnityEngine
+namespace UnityEngine;
+
+public enum Space { World, Self }
+
+public class Transform : Component, IEnumerable
 {
-    public enum Space { World, Self }
+    Vector3 mLocalPosition = Vector3.zero;
+    Quaternion mLocalRotation = Quaternion.identity;
+    Vector3 mLocalScale = Vector3.one;
+    [NonSerialized] internal Transform mParent;
+    [NonSerialized] internal List<Transform> mChildren = new List<Transform>();
 
-    public class Transform : Component, IEnumerable
+    internal void TakeOver(Transform old)
     {
-        Vector3 mLocalPosition = Vector3.zero;
-        Quaternion mLocalRotation = Quaternion.identity;
-        Vector3 mLocalScale = Vector3.one;
-        [NonSerialized] internal Transform mParent;
-        [NonSerialized] internal List<Transform> mChildren = new List<Transform>();
-
-        internal void TakeOver(Transform old)
+        mLocalPosition = old.mLocalPosition;
+        mLocalRotation = old.mLocalRotation;
+        mLocalScale = old.mLocalScale;
+        mParent = old.mParent;
+        mChildren = old.mChildren;
+        if (mParent != null)
         {
-            mLocalPosition = old.mLocalPosition;
-            mLocalRotation = old.mLocalRotation;
-            mLocalScale = old.mLocalScale;
-            mParent = old.mParent;
-            mChildren = old.mChildren;
-            if (mParent != null)
-            {
-                mParent.mChildren[mParent.mChildren.IndexOf(old)] = this;
-            }
-            foreach (Transform c in mChildren)
-            {
-                c.mParent = this;
-            }
+            mParent.mChildren[mParent.mChildren.IndexOf(old)] = this;
         }
-
-        public Vector3 localPosition { get { return mLocalPosition; } set { mLocalPosition = value; } }
-        public Quaternion localRotation { get { return mLocalRotation; } set { mLocalRotation = value; } }
-        public Vector3 localScale { get { return mLocalScale; } set { mLocalScale = value; } }
-        public Vector3 localEulerAngles { get { return mLocalRotation.eulerAngles; } set { mLocalRotation = Quaternion.Euler(value); } }
-
-        public Vector3 lossyScale { get { return mParent == null ? mLocalScale : Vector3.Scale(mParent.lossyScale, mLocalScale); } }
-
-        public Vector3 position
+        foreach (Transform c in mChildren)
         {
-            get { return mParent == null ? mLocalPosition : mParent.TransformPoint(mLocalPosition); }
-            set { mLocalPosition = mParent == null ? value : mParent.InverseTransformPoint(value); }
+            c.mParent = this;
         }
-
-        public Quaternion rotation
-        {
-            get { return mParent == null ? mLocalRotation : mParent.rotation * mLocalRotation; }
-            set { mLocalRotation = mParent == null ? value : Quaternion.Inverse(mParent.rotation) * value; }
-        }
-
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
-
-        public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
-
-        public Vector3 InverseTransformPoint(Vector3 p)
-        {
-            Vector3 s = lossyScale;
-            Vector3 local = Quaternion.Inverse(rotation) * (p - position);
-            return new Vector3(s.x == 0 ? 0 : local.x / s.x, s.y == 0 ? 0 : local.y / s.y, s.z == 0 ? 0 : local.z / s.z);
-        }
-
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-
-        public void Translate(Vector3 d, Space relativeTo = Space.Self) { position += relativeTo == Space.Self ? rotation * d : d; }
-        public void Rotate(Vector3 euler, Space relativeTo = Space.Self)
-        {
-            rotation = relativeTo == Space.Self ? rotation * Quaternion.Euler(euler) : Quaternion.Euler(euler) * rotation;
-        }
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-        public void LookAt(Transform target) { LookAt(target.position); }
-        public void LookAt(Vector3 worldPosition)
-        {
-            if (worldPosition != position)
-            {
-                rotation = Quaternion.LookRotation(worldPosition - position);
-            }
-        }
-
-        public Transform parent
-        {
-            get { return mParent; }
-            set { SetParent(value, true); }
-        }
-
-        public Transform root { get { return mParent == null ? this : mParent.root; } }
-        public int childCount { get { return mChildren.Count; } }
-        public Transform GetChild(int index) { return mChildren[index]; }
-        public int GetSiblingIndex() { return mParent == null ? 0 : mParent.mChildren.IndexOf(this); }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-
-        public void SetSiblingIndex(int index)
-        {
-            if (mParent != null)
-            {
-                mParent.mChildren.Remove(this);
-                mParent.mChildren.Insert(Math.Min(index, mParent.mChildren.Count), this);
-            }
-        }
-
-        public void SetParent(Transform p) { SetParent(p, true); }
-
-        public void SetParent(Transform p, bool worldPositionStays)
-        {
-            if (p == mParent)
-            {
-                return;
-            }
-            Vector3 pos = position;
-            Quaternion rot = rotation;
-            Vector3 scale = lossyScale;
-            mParent?.mChildren.Remove(this);
-            mParent = p;
-            if (p != null)
-            {
-                p.mChildren.Add(this);
-                gameObject.SetScene(p.gameObject.mScene);
-            }
-            if (worldPositionStays)
-            {
-                position = pos;
-                rotation = rot;
-                Vector3 ps = p == null ? Vector3.one : p.lossyScale;
-                mLocalScale = new Vector3(ps.x == 0 ? 0 : scale.x / ps.x, ps.y == 0 ? 0 : scale.y / ps.y, ps.z == 0 ? 0 : scale.z / ps.z);
-            }
-            Engine.Refresh(gameObject);
-        }
-
-        /// <summary>A direct child by name, or a "a/b" path of children.</summary>
-        public Transform Find(string n)
-        {
-            Transform t = this;
-            foreach (string part in n.Split('/'))
-            {
-                t = t.mChildren.Find(c => c.name == part);
-                if (t == null)
-                {
-                    return null;
-                }
-            }
-            return t;
-        }
-
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.mParent)
-            {
-                if (t == p)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
-        public IEnumerator GetEnumerator() { return mChildren.ToArray().GetEnumerator(); }
     }
 
-    public class RectTransform : Transform
+    public Vector3 localPosition { get { return mLocalPosition; } set { mLocalPosition = value; } }
+    public Quaternion localRotation { get { return mLocalRotation; } set { mLocalRotation = value; } }
+    public Vector3 localScale { get { return mLocalScale; } set { mLocalScale = value; } }
+    public Vector3 localEulerAngles { get { return mLocalRotation.eulerAngles; } set { mLocalRotation = Quaternion.Euler(value); } }
+
+    public Vector3 lossyScale { get { return mParent == null ? mLocalScale : Vector3.Scale(mParent.lossyScale, mLocalScale); } }
+
+    public Vector3 position
     {
-        public Vector2 sizeDelta = new Vector2(100, 100);
-        public Vector2 pivot = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
-
-        public Vector2 anchoredPosition
-        {
-            get { return new Vector2(localPosition.x, localPosition.y); }
-            set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
-        }
-
-        public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
+        get { return mParent == null ? mLocalPosition : mParent.TransformPoint(mLocalPosition); }
+        set { mLocalPosition = mParent == null ? value : mParent.InverseTransformPoint(value); }
     }
+
+    public Quaternion rotation
+    {
+        get { return mParent == null ? mLocalRotation : mParent.rotation * mLocalRotation; }
+        set { mLocalRotation = mParent == null ? value : Quaternion.Inverse(mParent.rotation) * value; }
+    }
+
+    public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+    public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+    public Vector3 right { get { return rotation * Vector3.right; } }
+    public Vector3 up { get { return rotation * Vector3.up; } }
+
+    public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
+
+    public Vector3 InverseTransformPoint(Vector3 p)
+    {
+        Vector3 s = lossyScale;
+        Vector3 local = Quaternion.Inverse(rotation) * (p - position);
+        return new Vector3(s.x == 0 ? 0 : local.x / s.x, s.y == 0 ? 0 : local.y / s.y, s.z == 0 ? 0 : local.z / s.z);
+    }
+
+    public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
+    public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
+
+    public void Translate(Vector3 d, Space relativeTo = Space.Self) { position += relativeTo == Space.Self ? rotation * d : d; }
+    public void Rotate(Vector3 euler, Space relativeTo = Space.Self)
+    {
+        rotation = relativeTo == Space.Self ? rotation * Quaternion.Euler(euler) : Quaternion.Euler(euler) * rotation;
+    }
+    public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
+    public void LookAt(Transform target) { LookAt(target.position); }
+    public void LookAt(Vector3 worldPosition)
+    {
+        if (worldPosition != position)
+        {
+            rotation = Quaternion.LookRotation(worldPosition - position);
+        }
+    }
+
+    public Transform parent
+    {
+        get { return mParent; }
+        set { SetParent(value, true); }
+    }
+
+    public Transform root { get { return mParent == null ? this : mParent.root; } }
+    public int childCount { get { return mChildren.Count; } }
+    public Transform GetChild(int index) { return mChildren[index]; }
+    public int GetSiblingIndex() { return mParent == null ? 0 : mParent.mChildren.IndexOf(this); }
+    public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
+    public void SetAsFirstSibling() { SetSiblingIndex(0); }
+
+    public void SetSiblingIndex(int index)
+    {
+        if (mParent != null)
+        {
+            mParent.mChildren.Remove(this);
+            mParent.mChildren.Insert(Math.Min(index, mParent.mChildren.Count), this);
+        }
+    }
+
+    public void SetParent(Transform p) { SetParent(p, true); }
+
+    public void SetParent(Transform p, bool worldPositionStays)
+    {
+        if (p == mParent)
+        {
+            return;
+        }
+        Vector3 pos = position;
+        Quaternion rot = rotation;
+        Vector3 scale = lossyScale;
+        mParent?.mChildren.Remove(this);
+        mParent = p;
+        if (p != null)
+        {
+            p.mChildren.Add(this);
+            gameObject.SetScene(p.gameObject.mScene);
+        }
+        if (worldPositionStays)
+        {
+            position = pos;
+            rotation = rot;
+            Vector3 ps = p == null ? Vector3.one : p.lossyScale;
+            mLocalScale = new Vector3(ps.x == 0 ? 0 : scale.x / ps.x, ps.y == 0 ? 0 : scale.y / ps.y, ps.z == 0 ? 0 : scale.z / ps.z);
+        }
+        Engine.Refresh(gameObject);
+    }
+
+    /// <summary>A direct child by name, or a "a/b" path of children.</summary>
+    public Transform Find(string n)
+    {
+        Transform t = this;
+        foreach (string part in n.Split('/'))
+        {
+            t = t.mChildren.Find(c => c.name == part);
+            if (t == null)
+            {
+                return null;
+            }
+        }
+        return t;
+    }
+
+    public bool IsChildOf(Transform p)
+    {
+        for (Transform t = this; t != null; t = t.mParent)
+        {
+            if (t == p)
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
+    public IEnumerator GetEnumerator() { return mChildren.ToArray().GetEnumerator(); }
+}
+
+public class RectTransform : Transform
+{
+    public Vector2 sizeDelta = new Vector2(100, 100);
+    public Vector2 pivot = new Vector2(0.5f, 0.5f);
+    public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
+    public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
+
+    public Vector2 anchoredPosition
+    {
+        get { return new Vector2(localPosition.x, localPosition.y); }
+        set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
+    }
+
+    public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
 }
