@@ -371,9 +371,10 @@ public class WinPanel : EffectWidget
             // skipped.
             if (c_RankItem)
             {
-                // Template ids 1001 to 1003 hold ranks one to three.
+                // Template ids 1001 to 1003 hold ranks one to three; below the player each is one
+                // rank lower.
                 RankTemplate t_Top = RankTemplate.Tem(1000 + a + 1);
-                c_RankItem.SetRankData = new RankData(t_Top.PlayerName, t_Top.NationalFlag.ToLower(), t_Top.Ranking, t_Top.Exp);
+                c_RankItem.SetRankData = new RankData(t_Top.PlayerName, t_Top.NationalFlag.ToLower(), isFrist ? t_Top.Ranking + 1 : t_Top.Ranking, t_Top.Exp);
             }
         }
     }

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.UI and UnityEngine.Events: Canvas, CanvasGroup, Graphic colour, Text,
-// Image, RawImage, Button (clicks through the pointer dispatcher), InputField, UnityEvent, and
+// Image, RawImage, Button (clicks through the pointer dispatcher), InputField, HorizontalLayoutGroup
+// (children left to right at their widths), UnityEvent, and
 // RectTransformUtility over canvas space (screen pixels map onto the root Canvas's sizeDelta).
 using System;
 using System.Collections.Generic;
@@ -169,6 +170,26 @@ namespace UnityEngine.UI
             if (interactable && isActiveAndEnabled)
             {
                 onClick.Invoke();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Lays the active children out left to right at their widths, as Unity's layout rebuild does
+    /// before the frame is drawn.
+    /// </summary>
+    public class HorizontalLayoutGroup : MonoBehaviour
+    {
+        void LateUpdate()
+        {
+            float x = 0f;
+            foreach (Transform child in transform)
+            {
+                if (child.gameObject.activeSelf && child is RectTransform rt)
+                {
+                    rt.anchoredPosition = new Vector2(x + rt.rect.width * rt.pivot.x, rt.anchoredPosition.y);
+                    x += rt.rect.width;
+                }
             }
         }
     }
