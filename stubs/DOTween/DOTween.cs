@@ -28,8 +28,6 @@ public class Tween
     internal Action mStart;
     internal Action<float> mApply;
 
-    public bool IsActive() { return DOTween.sTweens.Contains(this); }
-    public bool IsComplete() { return mStarted && mElapsed >= mDuration; }
     public void Kill(bool complete = false) { DOTween.Remove(this, complete); }
 }
 
@@ -95,13 +93,6 @@ public static class DOTween
         List<Tween> found = sTweens.Where(t => Equals(t.mId, targetOrId) || t.mTarget == (object)targetOrId).ToList();
         found.ForEach(t => Remove(t, complete));
         return found.Count;
-    }
-
-    public static int KillAll(bool complete = false)
-    {
-        List<Tween> all = sTweens.ToList();
-        all.ForEach(t => Remove(t, complete));
-        return all.Count;
     }
 
     internal static void Remove(Tween t, bool complete)

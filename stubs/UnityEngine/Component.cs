@@ -21,8 +21,6 @@ public class Component : Object
     public T[] GetComponents<T>() { return mGameObject.GetComponents<T>(); }
     public T GetComponentInChildren<T>(bool includeInactive = false) { return mGameObject.GetComponentInChildren<T>(includeInactive); }
     public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return mGameObject.GetComponentsInChildren<T>(includeInactive); }
-    public T GetComponentInParent<T>() { return mGameObject.GetComponentInParent<T>(); }
-    public bool CompareTag(string t) { return mGameObject.CompareTag(t); }
     public void SendMessage(string methodName, object value = null) { mGameObject.SendMessage(methodName, value); }
 }
 
@@ -52,7 +50,6 @@ public class MonoBehaviour : Behaviour
     internal bool mStarted;
     internal bool mOnEnabled;
 
-    public bool useGUILayout { get; set; }
 
     public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
     public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
@@ -62,11 +59,7 @@ public class MonoBehaviour : Behaviour
     public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
 
     public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-    public void StopCoroutine(Coroutine routine) { Engine.StopCoroutine(this, routine, null); }
-    public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutine(this, null, routine); }
-    public void StopAllCoroutines() { Engine.StopCoroutine(this, null, null); }
 
-    public static void print(object message) { Debug.Log(message); }
 }
 
 public class YieldInstruction { }
@@ -88,29 +81,13 @@ public class WaitForSeconds : YieldInstruction
     public WaitForSeconds(float seconds) { mSeconds = seconds; }
 }
 
-public class WaitForSecondsRealtime : YieldInstruction
-{
-    internal float mSeconds;
-    public WaitForSecondsRealtime(float seconds) { mSeconds = seconds; }
-}
-
-public class WaitForEndOfFrame : YieldInstruction { }
-
-public class WaitUntil : YieldInstruction
-{
-    internal Func<bool> mPredicate;
-    public WaitUntil(Func<bool> predicate) { mPredicate = predicate; }
-}
 
 public class AsyncOperation : YieldInstruction
 {
     public bool isDone { get; internal set; }
     public float progress { get { return isDone ? 1f : 0f; } }
-    public bool allowSceneActivation { get; set; } = true;
-    public event Action<AsyncOperation> completed;
     internal void Complete()
     {
         isDone = true;
-        completed?.Invoke(this);
     }
 }

@@ -118,8 +118,6 @@ public static class Engine
         public void Dispose() { sSuspend--; }
     }
 
-    internal static void Activate(GameObject go, bool unused) { Refresh(go); }
-
     /// <summary>
     /// Brings the behaviours of go's hierarchy (or the one component given) in line with their
     /// active state: Awake on first activation, then OnEnable / OnDisable as they change.
@@ -326,15 +324,6 @@ public static class Engine
         return co;
     }
 
-    internal static void StopCoroutine(MonoBehaviour mb, Coroutine co, IEnumerator routine)
-    {
-        foreach (Coroutine c in sCoroutines.Where(c => c.mOwner == (object)mb && (co == null && routine == null || c == co || c.mRoot == routine)).ToList())
-        {
-            c.mDone = true;
-            sCoroutines.Remove(c);
-        }
-    }
-
     static void Advance(Coroutine co)
     {
         while (co.mStack.Count > 0)
@@ -371,10 +360,6 @@ public static class Engine
             {
                 co.mResumeAt = Time.time + ws.mSeconds;
             }
-            else if (wait is WaitForSecondsRealtime wr)
-            {
-                co.mResumeAt = Time.unscaledTime + wr.mSeconds;
-            }
             return;
         }
         co.mDone = true;
@@ -387,14 +372,10 @@ public static class Engine
         {
             case WaitForSeconds _:
                 return Time.time >= co.mResumeAt - 1e-5f;
-            case WaitForSecondsRealtime _:
-                return Time.unscaledTime >= co.mResumeAt - 1e-5f;
             case AsyncOperation op:
                 return op.isDone;
             case Coroutine inner:
                 return inner.mDone;
-            case WaitUntil until:
-                return until.mPredicate();
             default:
                 return Time.frameCount >= co.mResumeFrame;
         }
@@ -520,8 +501,6 @@ public static class Time
     public static float fixedDeltaTime { get; set; } = 1f / 60f;
     public static float timeScale { get; set; } = 1f;
     public static int frameCount { get; private set; }
-    public static float realtimeSinceStartup { get { return unscaledTime; } }
-    public static float timeSinceLevelLoad { get { return time; } }
 
     internal static void Advance(float delta)
     {

@@ -30,7 +30,6 @@ public class PointerEventData : BaseEventData
     public GameObject pointerDrag;
     public bool dragging;
     public bool eligibleForClick;
-    public int pointerId;
     public int clickCount;
     public Camera pressEventCamera;
 }

@@ -15,9 +15,6 @@ public sealed class GameObject : Object
     internal bool mIsAsset;
     internal int mScene;
     public string tag = "Untagged";
-    public int layer;
-
-    public GameObject() : this("New Game Object") { }
 
     public GameObject(string name, params Type[] components)
     {
@@ -46,7 +43,6 @@ public sealed class GameObject : Object
         get { return mActiveSelf && !mDestroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
     }
 
-    public bool isStatic { get; set; }
 
     internal IEnumerable<Component> Components() { return mComponents; }
     internal void RemoveComponent(Component c) { mComponents.Remove(c); }
@@ -71,7 +67,6 @@ public sealed class GameObject : Object
         Engine.Refresh(this);
     }
 
-    public bool CompareTag(string t) { return tag == t; }
 
     public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
@@ -107,7 +102,6 @@ public sealed class GameObject : Object
 
     public T GetComponent<T>() { return mComponents.OfType<T>().FirstOrDefault(); }
     public Component GetComponent(Type type) { return mComponents.FirstOrDefault(type.IsInstanceOfType); }
-    public Component GetComponent(string type) { return mComponents.FirstOrDefault(c => c.GetType().Name == type); }
     public T[] GetComponents<T>() { return mComponents.OfType<T>().ToArray(); }
 
     public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
@@ -132,19 +126,6 @@ public sealed class GameObject : Object
         }
     }
 
-    public T GetComponentInParent<T>()
-    {
-        for (Transform t = transform; t != null; t = t.parent)
-        {
-            T c = t.gameObject.GetComponent<T>();
-            if (c != null)
-            {
-                return c;
-            }
-        }
-        return default;
-    }
-
     /// <summary>Calls the named method (also private) on every MonoBehaviour of this active object.</summary>
     public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
     {
@@ -162,8 +143,6 @@ public sealed class GameObject : Object
             Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
         }
     }
-
-    public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
     /// <summary>The first active object with this name, or a "a/b" path from a root.</summary>
     public static GameObject Find(string name)
@@ -184,5 +163,4 @@ public sealed class GameObject : Object
         return Engine.AllObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
     }
 
-    public static GameObject FindWithTag(string tag) { return Engine.AllObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy); }
 }

@@ -33,12 +33,8 @@ public static class Debug
     }
 
     public static void Log(object message) { Write("", message); }
-    public static void LogWarning(object message) { Write("Warning: ", message); }
     public static void LogError(object message) { Write("Error: ", message); }
     public static void LogException(Exception e) { Write("Exception: ", e); }
-    public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-    public static void DrawLine(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
-    public static void DrawRay(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
 }
 
 public static class PlayerPrefs
@@ -77,8 +73,6 @@ public static class PlayerPrefs
     public static void SetInt(string key, int value) { Values[key] = value; }
     public static void SetFloat(string key, float value) { Values[key] = value; }
     public static void SetString(string key, string value) { Values[key] = value ?? ""; }
-    public static bool HasKey(string key) { return Values.ContainsKey(key); }
-    public static void DeleteKey(string key) { Values.Remove(key); }
 
     public static void DeleteAll()
     {
@@ -110,9 +104,6 @@ public static class Application
     public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
     public static int targetFrameRate { get; set; } = -1;
     public static bool isPlaying { get { return true; } }
-    public static bool isEditor { get { return false; } }
-    public static string version { get { return "1.0"; } }
-    public static void Quit() { PlayerPrefs.Save(); }
 }
 
 public static class Screen
@@ -126,9 +117,6 @@ public class Camera : Behaviour
     public bool orthographic;
     public float orthographicSize = 5f;
     public float fieldOfView = 60f;
-    public float nearClipPlane = 0.3f;
-    public float farClipPlane = 1000f;
-    public Color backgroundColor = Color.black;
     public int depth;
 
     public float aspect { get { return (float)Screen.width / Screen.height; } }
@@ -160,13 +148,6 @@ public class Camera : Behaviour
         return transform.position + transform.rotation * local;
     }
 
-    public Vector3 WorldToScreenPoint(Vector3 p)
-    {
-        Vector3 v = WorldToViewportPoint(p);
-        return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
-    }
-
-    public Vector3 ScreenToWorldPoint(Vector3 p) { return ViewportToWorldPoint(new Vector3(p.x / Screen.width, p.y / Screen.height, p.z)); }
 }
 
 /// <summary>
@@ -178,7 +159,6 @@ public class Animator : Behaviour, IPrefabValues
 {
     Dictionary<string, string> mClips = new Dictionary<string, string>();
     [NonSerialized] int mGeneration;
-    public float speed = 1f;
 
     public string CurrentClip { get; private set; }
 
@@ -206,45 +186,23 @@ public class Animator : Behaviour, IPrefabValues
         }
     }
 
-    public void SetTrigger(string name) { }
-    public void SetBool(string name, bool value) { }
-    public void SetFloat(string name, float value) { }
-    public void SetInteger(string name, int value) { }
 }
 
 public class ParticleSystem : Component
 {
     public bool isPlaying { get; private set; }
     public void Play() { isPlaying = true; }
-    public void Play(bool withChildren) { isPlaying = true; }
     public void Stop() { isPlaying = false; }
     public void Clear() { }
 }
 
-public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
 
 /// <summary>Moved by its velocity each fixed step unless kinematic; no gravity, collisions or solver.</summary>
 public class Rigidbody : Component
 {
     public Vector3 velocity;
-    public Vector3 angularVelocity;
     public bool isKinematic;
-    public bool useGravity = true;
-    public float mass = 1f;
-    public float drag;
 
-    public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-    {
-        switch (mode)
-        {
-            case ForceMode.Impulse: velocity += force / mass; break;
-            case ForceMode.VelocityChange: velocity += force; break;
-            case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
-            default: velocity += force / mass * Time.fixedDeltaTime; break;
-        }
-    }
-
-    public void MovePosition(Vector3 p) { transform.position = p; }
 
     internal void Step(float dt)
     {
@@ -297,16 +255,12 @@ public class AudioSource : Behaviour
     public AudioClip clip;
     public bool loop;
     public float volume = 1f;
-    public bool mute;
-    public bool playOnAwake;
     public bool isPlaying { get; private set; }
 
     public void Play() { isPlaying = clip != null; }
     public void Play(ulong delay) { Play(); }
     public void PlayDelayed(float delay) { Play(); }
     public void Stop() { isPlaying = false; }
-    public void Pause() { isPlaying = false; }
-    public void PlayOneShot(AudioClip c, float volumeScale = 1f) { }
 }
 
 public static class ScreenCapture

@@ -38,18 +38,12 @@ public class Object
     public override bool Equals(object o) { return o is Object u ? this == u : o == null && IsNull(this); }
     public override int GetHashCode() { return base.GetHashCode(); }
 
-    public static void Destroy(Object obj, float t = 0f)
+    public static void Destroy(Object obj)
     {
-        if (IsNull(obj))
+        if (!IsNull(obj))
         {
-            return;
+            Engine.QueueDestroy(obj);
         }
-        if (t > 0)
-        {
-            Engine.Schedule(t, () => Destroy(obj), null, false);
-            return;
-        }
-        Engine.QueueDestroy(obj);
     }
 
     public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false)
@@ -85,30 +79,19 @@ public class Object
     public static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }
     public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
 
-    public static T Instantiate<T>(T original) where T : Object { return (T)Copy(original, null, null, null); }
-    public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Copy(original, parent, null, null); }
-    public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Copy(original, parent, null, null); }
-    public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Copy(original, null, position, rotation); }
-    public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Copy(original, parent, position, rotation); }
-    public static Object Instantiate(Object original, Transform parent) { return Copy(original, parent, null, null); }
+    public static T Instantiate<T>(T original) where T : Object { return (T)Copy(original, null); }
+    public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Copy(original, parent); }
 
     /// <summary>
     /// Copies the hierarchy of a GameObject (or of a component's GameObject) with each component's
     /// serialized fields; references into the copied hierarchy point at the copies. Awake and
     /// OnEnable run on the copies once the whole hierarchy exists.
     /// </summary>
-    static Object Copy(Object original, Transform parent, Vector3? position, Quaternion? rotation)
+    static Object Copy(Object original, Transform parent)
     {
         if (IsNull(original))
         {
             throw new ArgumentException("The Object you want to instantiate is null.");
-        }
-        if (original is ScriptableObject so)
-        {
-            var clone = (ScriptableObject)Activator.CreateInstance(so.GetType());
-            CopyFields(so, clone, new Dictionary<Object, Object>());
-            clone.name = so.name + "(Clone)";
-            return clone;
         }
         GameObject source = original as GameObject ?? ((Component)original).gameObject;
         var map = new Dictionary<Object, Object>();
@@ -125,13 +108,8 @@ public class Object
             }
             copy.name = source.name + "(Clone)";
             copy.transform.SetParent(parent, false);
-            if (position.HasValue)
-            {
-                copy.transform.position = position.Value;
-                copy.transform.rotation = rotation.Value;
-            }
         }
-        Engine.Activate(copy, true);
+        Engine.Refresh(copy);
         return map[original];
     }
 
@@ -233,7 +211,6 @@ public class Object
 
 public class ScriptableObject : Object
 {
-    public static T CreateInstance<T>() where T : ScriptableObject, new() { return new T(); }
     public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Activator.CreateInstance(type); }
 }
 
@@ -250,7 +227,6 @@ public class HeaderAttribute : Attribute
 public class CreateAssetMenuAttribute : Attribute
 {
     public string menuName;
-    public string fileName;
 }
 
 [AttributeUsage(AttributeTargets.Class)]

@@ -37,7 +37,6 @@ public class TextAsset : Object
 {
     public TextAsset(string text) { this.text = text; }
     public string text { get; }
-    public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
 }
 
 public static class Resources
@@ -175,7 +174,6 @@ public static class Resources
         return op;
     }
 
-    public static void UnloadAsset(Object asset) { }
 }
 
 /// <summary>Builds a prefab asset from its text (format at the top of this file).</summary>

@@ -13,8 +13,6 @@ public struct Scene
 {
     public string name { get; internal set; }
     public int handle { get; internal set; }
-    public bool isLoaded { get { return handle != 0; } }
-    public bool IsValid() { return handle != 0; }
 }
 
 public static class SceneManager
@@ -38,7 +36,6 @@ public static class SceneManager
     /// <summary>Stand-in entry: the code that builds the scene of this name.</summary>
     public static void RegisterScene(string name, Action builder) { sBuilders[name] = builder; }
 
-    public static Scene GetActiveScene() { return sActive; }
 
     public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
     {

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine;
 
-public enum Space { World, Self }
 
 public class Transform : Component, IEnumerable
 {
@@ -34,9 +33,7 @@ public class Transform : Component, IEnumerable
     }
 
     public Vector3 localPosition { get { return mLocalPosition; } set { mLocalPosition = value; } }
-    public Quaternion localRotation { get { return mLocalRotation; } set { mLocalRotation = value; } }
     public Vector3 localScale { get { return mLocalScale; } set { mLocalScale = value; } }
-    public Vector3 localEulerAngles { get { return mLocalRotation.eulerAngles; } set { mLocalRotation = Quaternion.Euler(value); } }
 
     public Vector3 lossyScale { get { return mParent == null ? mLocalScale : Vector3.Scale(mParent.lossyScale, mLocalScale); } }
 
@@ -53,7 +50,6 @@ public class Transform : Component, IEnumerable
     }
 
     public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-    public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
     public Vector3 right { get { return rotation * Vector3.right; } }
     public Vector3 up { get { return rotation * Vector3.up; } }
 
@@ -66,15 +62,7 @@ public class Transform : Component, IEnumerable
         return new Vector3(s.x == 0 ? 0 : local.x / s.x, s.y == 0 ? 0 : local.y / s.y, s.z == 0 ? 0 : local.z / s.z);
     }
 
-    public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-    public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
-    public void Translate(Vector3 d, Space relativeTo = Space.Self) { position += relativeTo == Space.Self ? rotation * d : d; }
-    public void Rotate(Vector3 euler, Space relativeTo = Space.Self)
-    {
-        rotation = relativeTo == Space.Self ? rotation * Quaternion.Euler(euler) : Quaternion.Euler(euler) * rotation;
-    }
-    public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
     public void LookAt(Transform target) { LookAt(target.position); }
     public void LookAt(Vector3 worldPosition)
     {
@@ -93,20 +81,7 @@ public class Transform : Component, IEnumerable
     public Transform root { get { return mParent == null ? this : mParent.root; } }
     public int childCount { get { return mChildren.Count; } }
     public Transform GetChild(int index) { return mChildren[index]; }
-    public int GetSiblingIndex() { return mParent == null ? 0 : mParent.mChildren.IndexOf(this); }
-    public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-    public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
-    public void SetSiblingIndex(int index)
-    {
-        if (mParent != null)
-        {
-            mParent.mChildren.Remove(this);
-            mParent.mChildren.Insert(Math.Min(index, mParent.mChildren.Count), this);
-        }
-    }
-
-    public void SetParent(Transform p) { SetParent(p, true); }
 
     public void SetParent(Transform p, bool worldPositionStays)
     {
@@ -149,18 +124,6 @@ public class Transform : Component, IEnumerable
         return t;
     }
 
-    public bool IsChildOf(Transform p)
-    {
-        for (Transform t = this; t != null; t = t.mParent)
-        {
-            if (t == p)
-            {
-                return true;
-            }
-        }
-        return false;
-    }
-
     public IEnumerator GetEnumerator() { return mChildren.ToArray().GetEnumerator(); }
 }
 
@@ -168,8 +131,6 @@ public class RectTransform : Transform
 {
     public Vector2 sizeDelta = new Vector2(100, 100);
     public Vector2 pivot = new Vector2(0.5f, 0.5f);
-    public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-    public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
 
     public Vector2 anchoredPosition
     {

@@ -17,8 +17,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> mListeners = new List<UnityAction>();
         public void AddListener(UnityAction call) { mListeners.Add(call); }
-        public void RemoveListener(UnityAction call) { mListeners.Remove(call); }
-        public void RemoveAllListeners() { mListeners.Clear(); }
         public void Invoke()
         {
             foreach (UnityAction a in mListeners.ToArray())
@@ -32,8 +30,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> mListeners = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { mListeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { mListeners.Remove(call); }
-        public void RemoveAllListeners() { mListeners.Clear(); }
         public void Invoke(T0 arg)
         {
             foreach (UnityAction<T0> a in mListeners.ToArray())
@@ -46,20 +42,16 @@ namespace UnityEngine.Events
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
     public class Canvas : Behaviour
     {
         public Camera worldCamera;
-        public RenderMode renderMode = RenderMode.ScreenSpaceCamera;
-        public int sortingOrder;
     }
 
     public class CanvasGroup : Behaviour
     {
         public float alpha = 1f;
         public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 
     public static class RectTransformUtility
@@ -137,14 +129,12 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         public string text = "";
-        public int fontSize = 14;
     }
 
     public class Image : MaskableGraphic
     {
         public Sprite sprite;
         public float fillAmount = 1f;
-        public bool preserveAspect;
     }
 
     public class RawImage : MaskableGraphic
@@ -197,12 +187,9 @@ namespace UnityEngine.UI
     public class InputField : Selectable
     {
         public class OnChangeEvent : UnityEvent<string> { }
-        public class SubmitEvent : UnityEvent<string> { }
 
         string mText = "";
-        public int characterLimit;
         public OnChangeEvent onValueChanged = new OnChangeEvent();
-        public SubmitEvent onEndEdit = new SubmitEvent();
 
         /// <summary>Setting the text (as typing does) raises onValueChanged when it changes.</summary>
         public string text
@@ -211,10 +198,6 @@ namespace UnityEngine.UI
             set
             {
                 string v = value ?? "";
-                if (characterLimit > 0 && v.Length > characterLimit)
-                {
-                    v = v.Substring(0, characterLimit);
-                }
                 if (v != mText)
                 {
                     mText = v;
