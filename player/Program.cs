@@ -113,11 +113,26 @@ public static class Program
         Image image = t.GetComponent<Image>();
         UGUISlider slider = t.GetComponent<UGUISlider>();
         Button button = t.GetComponent<Button>();
-        if (text != null && text.text != "") parts.Add("\"" + text.text + "\"");
-        if (input != null) parts.Add("{" + input.text + "}");
-        if (image != null && image.sprite != null) parts.Add("[" + image.sprite.name + "]");
-        if (slider != null) parts.Add("<" + slider.Value.ToString("0.##", CultureInfo.InvariantCulture) + ">");
-        if (button != null && !button.interactable) parts.Add("(disabled)");
+        if (text != null && text.text != "")
+        {
+            parts.Add("\"" + text.text + "\"");
+        }
+        if (input != null)
+        {
+            parts.Add("{" + input.text + "}");
+        }
+        if (image != null && image.sprite != null)
+        {
+            parts.Add("[" + image.sprite.name + "]");
+        }
+        if (slider != null)
+        {
+            parts.Add("<" + slider.Value.ToString("0.##", CultureInfo.InvariantCulture) + ">");
+        }
+        if (button != null && !button.interactable)
+        {
+            parts.Add("(disabled)");
+        }
         output.WriteLine(string.Join(" ", parts));
         foreach (Transform child in t)
         {
