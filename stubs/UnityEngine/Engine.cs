@@ -51,10 +51,10 @@ public static class Engine
         }
     }
 
-    /// <summary>Runs frames until the given seconds of game time have passed.</summary>
+    /// <summary>Runs frames for the given seconds (at a time scale of 1, of game time).</summary>
     public static void StepSeconds(float seconds)
     {
-        Step(Math.Max(1, (int)Math.Ceiling(seconds / (FrameTime * Math.Max(Time.timeScale, 1e-3f)) - 1e-3)));
+        Step(Math.Max(1, (int)Math.Ceiling(seconds / FrameTime - 1e-3)));
     }
 
     /// <summary>Destroys every object (as quitting does) and drops timers and coroutines and restarts time, for a fresh run.</summary>
