@@ -144,7 +144,7 @@ public class Object
             foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
                 bool serialized = t.Assembly == stubs || f.IsPublic || f.IsDefined(typeof(SerializeField));
-                if (!serialized || f.IsInitOnly || f.IsNotSerialized)
+                if (!serialized || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute)))
                 {
                     continue;
                 }
