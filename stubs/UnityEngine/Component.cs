@@ -67,7 +67,6 @@ public class YieldInstruction { }
 public sealed class Coroutine : YieldInstruction
 {
     internal MonoBehaviour mOwner;
-    internal IEnumerator mRoot;
     internal System.Collections.Generic.Stack<IEnumerator> mStack = new System.Collections.Generic.Stack<IEnumerator>();
     internal object mWait;
     internal float mResumeAt;

@@ -317,7 +317,7 @@ public static class Engine
             Debug.LogError("Coroutine couldn't be started because the game object '" + mb.name + "' is inactive!");
             return null;
         }
-        var co = new Coroutine { mOwner = mb, mRoot = routine };
+        var co = new Coroutine { mOwner = mb };
         co.mStack.Push(routine);
         sCoroutines.Add(co);
         Advance(co);

@@ -9,33 +9,19 @@ namespace UnityEngine.SceneManagement;
 
 public enum LoadSceneMode { Single, Additive }
 
-public struct Scene
-{
-    public string name { get; internal set; }
-    public int handle { get; internal set; }
-}
-
 public static class SceneManager
 {
     static readonly Dictionary<string, Action> sBuilders = new Dictionary<string, Action>();
     static readonly List<(string name, LoadSceneMode mode, AsyncOperation op)> sPending = new List<(string, LoadSceneMode, AsyncOperation)>();
-    static Scene sActive;
     static int sHandles;
-
-    public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
     static SceneManager()
     {
-        Engine.OnReset += () =>
-        {
-            sPending.Clear();
-            sActive = default;
-        };
+        Engine.OnReset += () => sPending.Clear();
     }
 
     /// <summary>Stand-in entry: the code that builds the scene of this name.</summary>
     public static void RegisterScene(string name, Action builder) { sBuilders[name] = builder; }
-
 
     public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
     {
@@ -65,7 +51,7 @@ public static class SceneManager
         {
             var (name, mode, op) = sPending[0];
             sPending.RemoveAt(0);
-            var scene = new Scene { name = name, handle = ++sHandles };
+            int handle = ++sHandles;
             int saved = Engine.CurrentScene;
             if (mode == LoadSceneMode.Single)
             {
@@ -73,14 +59,12 @@ public static class SceneManager
                 {
                     Engine.DestroyNow(go);
                 }
-                sActive = scene;
-                saved = scene.handle;
+                saved = handle;
             }
-            Engine.CurrentScene = scene.handle;
+            Engine.CurrentScene = handle;
             Engine.Run(sBuilders[name]);
             Engine.CurrentScene = saved;
             op?.Complete();
-            sceneLoaded?.Invoke(scene, mode);
         }
     }
 }
