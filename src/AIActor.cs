@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -34,27 +35,9 @@ public class AIActor : Actor
         {
             return;
         }
-        Transform t_target = null;
-        if (mHoldBomm == null)
-        {
-            foreach (Bomm t_bomm in Bomm.Lis_Bomm)
-            {
-                if (t_bomm.mState == BommStateType.Idle && (t_target == null || Bomm.FlatDistance(t_bomm.transform.position, transform.position) < Bomm.FlatDistance(t_target.position, transform.position)))
-                {
-                    t_target = t_bomm.transform;
-                }
-            }
-        }
-        else
-        {
-            foreach (Actor t_actor in Lis_Actor)
-            {
-                if (t_actor != this && (t_target == null || Bomm.FlatDistance(t_actor.transform.position, transform.position) < Bomm.FlatDistance(t_target.position, transform.position)))
-                {
-                    t_target = t_actor.transform;
-                }
-            }
-        }
+        Transform t_target = mHoldBomm == null
+            ? Nearest(Bomm.Lis_Bomm.FindAll(item => item.mState == BommStateType.Idle))
+            : Nearest(Lis_Actor.FindAll(item => item != this));
         if (t_target == null)
         {
             sRigidbody.velocity = Vector3.zero;
@@ -73,5 +56,21 @@ public class AIActor : Actor
         {
             sRigidbody.velocity = transform.right * GameSetting.Instance.PlayerAccel;
         }
+    }
+
+    /// <summary>
+    /// The first of the list nearest to this actor on the ground, or null.
+    /// </summary>
+    Transform Nearest<T>(List<T> list) where T : Component
+    {
+        Transform t_nearest = null;
+        foreach (T t_item in list)
+        {
+            if (t_nearest == null || Bomm.FlatDistance(t_item.transform.position, transform.position) < Bomm.FlatDistance(t_nearest.position, transform.position))
+            {
+                t_nearest = t_item.transform;
+            }
+        }
+        return t_nearest;
     }
 }

@@ -7,7 +7,7 @@ using UnityEngine.EventSystems;
 /// RectTransform and the pointer position in the parent's local space, the space of
 /// anchoredPosition.
 /// </summary>
-public class UGUIDrag : MonoBehaviour, IPointerDownHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
+public class UGUIDrag : MonoBehaviour, IPointerDownHandler, IDragHandler, IEndDragHandler
 {
     public event Action<RectTransform, Vector2> Event_PointerDown;
     public event Action<RectTransform, Vector2> Event_Draging;
@@ -16,10 +16,6 @@ public class UGUIDrag : MonoBehaviour, IPointerDownHandler, IBeginDragHandler, I
     public void OnPointerDown(PointerEventData eventData)
     {
         Event_PointerDown?.Invoke(transform as RectTransform, LocalPoint(eventData));
-    }
-
-    public void OnBeginDrag(PointerEventData eventData)
-    {
     }
 
     public void OnDrag(PointerEventData eventData)

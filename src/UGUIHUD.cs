@@ -19,10 +19,6 @@ public class UGUIHUD : EffectWidget
         sCanvas = GameObject.Find("Canvas").GetComponent<RectTransform>();
     }
 
-    protected override void SuperOnStart()
-    {
-    }
-
     void LateUpdate()
     {
         // A destroyed Target counts as null, and the panel then stays where it is.

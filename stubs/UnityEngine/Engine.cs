@@ -140,7 +140,7 @@ public static class Engine
                 mb.mAwoken = true;
                 CallMessage(mb, "Awake");
             }
-            bool want = active && mb.mEnabled && !mb.mDestroyed && go.activeInHierarchy;
+            bool want = active && mb.mEnabled;
             if (want && !mb.mOnEnabled)
             {
                 mb.mOnEnabled = true;
@@ -289,11 +289,10 @@ public static class Engine
             }
             if (t.Behaviour is object)
             {
-                if (FindMethod(t.Behaviour.GetType(), t.Method, 0) == null)
+                if (!CallMessage(t.Behaviour, t.Method))
                 {
                     Debug.LogError("Trying to Invoke method: " + t.Behaviour.GetType().Name + "." + t.Method + " couldn't be called.");
                 }
-                CallMessage(t.Behaviour, t.Method);
             }
             else
             {

@@ -3,6 +3,7 @@
 // object. As Unity's input module does, each event goes to the nearest object up the hierarchy with
 // a handler; a drag that leaves the pressed object changes pointerEnter, and a click fires on
 // release only over the object that was pressed. Positions are screen pixels (origin bottom left).
+using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine.EventSystems;
@@ -58,11 +59,17 @@ public static class PointerInput
             .Select(gr => gr.gameObject).LastOrDefault();
     }
 
+    /// <summary>The handlers of go that are not disabled behaviours.</summary>
+    static IEnumerable<T> Handlers<T>(GameObject go) where T : IEventSystemHandler
+    {
+        return go.GetComponents<T>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled);
+    }
+
     static GameObject Handler<T>(GameObject go) where T : IEventSystemHandler
     {
         for (Transform t = go == null ? null : go.transform; t != null; t = t.parent)
         {
-            if (t.gameObject.GetComponents<T>().Any(h => !(h is Behaviour b) || b.isActiveAndEnabled))
+            if (Handlers<T>(t.gameObject).Any())
             {
                 return t.gameObject;
             }
@@ -76,7 +83,7 @@ public static class PointerInput
         {
             return;
         }
-        foreach (T h in go.GetComponents<T>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled))
+        foreach (T h in Handlers<T>(go))
         {
             Engine.Run(() => call(h));
         }

@@ -209,10 +209,7 @@ internal static class PrefabParser
                 var go = new GameObject(name);
                 go.SetActiveRaw(!inactive);
                 all.Add(go);
-                if (indent == 0 || root == null)
-                {
-                    root = root ?? go;
-                }
+                root = root ?? go;
                 if (indent > 0)
                 {
                     go.transform.SetParent(stack[indent - 1].transform, false);
