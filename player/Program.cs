@@ -3,7 +3,8 @@
 //   frames N | wait SECONDS | click PATH | drag PATH x,y x,y ... | type PATH TEXT | key K | show | quit
 // PATH names an active object by its path below a root ("Canvas/HomePanel/btn_start") or by the
 // end of that path ("btn_start"). Drag points are screen pixels (1080x1920, origin bottom left);
-// each point is held for 0.1 s. Input commands run one frame after them.
+// each point is held for 0.1 s. Input commands run one frame after them. Frames keep the clock's
+// pace (one each 1/60 s), as in the Unity player.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -17,6 +18,7 @@ public static class Program
 {
     public static int Main()
     {
+        Engine.RealTime = true;
         Scenes.Register();
         SceneManager.LoadScene("GameScene");
         Engine.Step(1);

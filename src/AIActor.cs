@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// A computer actor named after a random rank row. Outside the tutorial it walks to the nearest
-/// free bomb, picks it up and throws it at the nearest actor.
+/// free bomb, picks it up and throws it at the nearest actor, or at the player with the chance of
+/// GradeDifficulty.x percent, drawn once a bomb.
 /// </summary>
 public class AIActor : Actor
 {
@@ -12,6 +13,7 @@ public class AIActor : Actor
     public Vector3 GradeDifficulty;
 
     Rigidbody sRigidbody;
+    bool mAttackPlayer;
 
     protected override void Awake()
     {
@@ -28,6 +30,12 @@ public class AIActor : Actor
         mFlag = t_rank.NationalFlag.ToLower();
     }
 
+    protected override void PickUp(Bomm bomm)
+    {
+        base.PickUp(bomm);
+        mAttackPlayer = Random.Range(0, 100) < GradeDifficulty.x;
+    }
+
     protected override void Update()
     {
         base.Update();
@@ -35,9 +43,10 @@ public class AIActor : Actor
         {
             return;
         }
+        Actor t_player = mAttackPlayer ? Lis_Actor.Find(item => item is PlayerActor) : null;
         Transform t_target = mHoldBomm == null
             ? Nearest(Bomm.Lis_Bomm.FindAll(item => item.mState == BommStateType.Idle))
-            : Nearest(Lis_Actor.FindAll(item => item != this));
+            : t_player != null ? t_player.transform : Nearest(Lis_Actor.FindAll(item => item != this));
         if (t_target == null)
         {
             sRigidbody.velocity = Vector3.zero;

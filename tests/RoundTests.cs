@@ -256,6 +256,38 @@ public class RoundTests : GameTest
     }
 
     [Fact]
+    public void AnAIHoldingABombTurnsToThePlayerAtTheHighSettingAndToTheNearerActorAtTheLow()
+    {
+        Returning();
+        StartRound();
+        Run("wait 1.5");
+        AIActor[] ais = AIs;
+        var cases = new[]
+        {
+            (ai: ais[0], grade: GameSetting.Instance.GradeDifficulty_high, target: (Actor)Player),
+            (ai: ais[1], grade: GameSetting.Instance.GradeDifficulty_low, target: ais[2]),
+        };
+        foreach (var c in cases)
+        {
+            Run("wait 0.5");
+            Bomm bomb = Bomm.Lis_Bomm.First(item => item.mState == BommStateType.Idle);
+            Vector3 at = bomb.transform.position;
+            foreach (Actor actor in Actor.Lis_Actor)
+            {
+                actor.transform.position = at + new Vector3(-10f, 0f, 0f);
+            }
+            c.ai.GradeDifficulty = c.grade;
+            c.ai.transform.position = at;
+            ais[2].transform.position = at + new Vector3(0f, 0f, 4.5f);
+            Player.transform.position = at + new Vector3(8f, 0f, 0f);
+            Run("frames 1");
+            Assert.Same(bomb, c.ai.mHoldBomm);
+            Vector3 dir = c.target.transform.position - c.ai.transform.position;
+            Assert.True(Vector3.Dot(c.ai.transform.right, new Vector3(dir.x, 0f, dir.z).normalized) > 0.99f);
+        }
+    }
+
+    [Fact]
     public void MapsFollowTheStoredUnlocksMap01OnceThenTheLastRoadUnlock()
     {
         Returning();

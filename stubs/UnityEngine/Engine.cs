@@ -15,6 +15,9 @@ public static class Engine
     /// <summary>Seconds of game time per frame (before Time.timeScale).</summary>
     public static float FrameTime = 1f / 60f;
 
+    /// <summary>Set by the player: no frame runs before FrameTime has passed on the clock since the one before.</summary>
+    public static bool RealTime;
+
     /// <summary>Exceptions thrown by game callbacks; Unity logs them and goes on, and so does the loop.</summary>
     public static readonly List<Exception> Exceptions = new List<Exception>();
 
@@ -57,6 +60,24 @@ public static class Engine
         Step(Math.Max(1, (int)Math.Ceiling(seconds / FrameTime - 1e-3)));
     }
 
+    static readonly System.Diagnostics.Stopwatch sClock = System.Diagnostics.Stopwatch.StartNew();
+    static double sNextFrame;
+
+    /// <summary>Waits for the frame's time on the clock; after a longer pause (waiting for a command) the clock starts again from now.</summary>
+    static void Pace()
+    {
+        double t_now = sClock.Elapsed.TotalSeconds;
+        if (sNextFrame > t_now)
+        {
+            System.Threading.Thread.Sleep(TimeSpan.FromSeconds(sNextFrame - t_now));
+        }
+        else if (t_now - sNextFrame > FrameTime)
+        {
+            sNextFrame = t_now;
+        }
+        sNextFrame += FrameTime;
+    }
+
     /// <summary>Destroys every object (as quitting does) and drops timers and coroutines and restarts time, for a fresh run.</summary>
     public static void Reset()
     {
@@ -79,6 +100,10 @@ public static class Engine
 
     static void Frame()
     {
+        if (RealTime)
+        {
+            Pace();
+        }
         Time.Advance(FrameTime);
         Input.BeginFrame();
         SceneManagement.SceneManager.ProcessPending();

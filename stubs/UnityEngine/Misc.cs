@@ -257,10 +257,19 @@ public class AudioSource : Behaviour
     public float volume = 1f;
     public bool isPlaying { get; private set; }
 
-    public void Play() { isPlaying = clip != null; }
+    public void Play() { isPlaying = clip != null; Log("play"); }
     public void Play(ulong delay) { Play(); }
     public void PlayDelayed(float delay) { Play(); }
-    public void Stop() { isPlaying = false; }
+    public void Stop() { isPlaying = false; Log("stop"); }
+
+    /// <summary>There is no audio output: playing and stopping a clip go to the log.</summary>
+    void Log(string action)
+    {
+        if (clip != null)
+        {
+            Debug.Log("Sound: " + action + " " + clip.name);
+        }
+    }
 }
 
 public static class ScreenCapture
