@@ -43,7 +43,7 @@ public class AIActor : Actor
         {
             return;
         }
-        Actor t_player = mAttackPlayer ? Lis_Actor.Find(item => item is PlayerActor) : null;
+        Actor t_player = mHoldBomm != null && mAttackPlayer ? Lis_Actor.Find(item => item is PlayerActor) : null;
         Transform t_target = mHoldBomm == null
             ? Nearest(Bomm.Lis_Bomm.FindAll(item => item.mState == BommStateType.Idle))
             : t_player != null ? t_player.transform : Nearest(Lis_Actor.FindAll(item => item != this));
