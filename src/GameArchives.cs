@@ -590,10 +590,10 @@ public class GameArchives
     {
         GoldCount += count;
     }
-    //消费金额获得金币
+    //消费金币
     public static void UseGold(int count, int from)
     {
-        GoldCount += count;
+        GoldCount -= count;
     }
     public static void GameCenterLoadScores(bool success)
     {

@@ -63,7 +63,7 @@ public class GameDataPanel : EffectWidget
         RectTransform t_ko = Instantiate(sp_ko, sp_ko.parent);
         t_ko.gameObject.SetActive(true);
         t_ko.anchoredPosition = new Vector2((t_view.x - 0.5f) * sCanvas.sizeDelta.x, (t_view.y - 0.5f) * sCanvas.sizeDelta.y);
-        DOTween.To(() => 0f, null, 1f, 1f).OnComplete(() =>
+        DOTween.To(() => 0f, (float a) => { }, 1f, 1f).OnComplete(() =>
         {
             Destroy(t_ko.gameObject);
         });

@@ -130,7 +130,7 @@ public class HomePanel : EffectWidget
         // day-of-year exceeds the stored one, or else when the stored year is older.
         if (PlayerPrefs.GetInt("GA-FirstPlayGame", 0) != 0)
         {
-            if (Day > PlayerPrefs.GetInt("GA-SignInDate", 0))
+            if (GameArchives.isOpen_Signin && Day > PlayerPrefs.GetInt("GA-SignInDate", 0))
             {
                 if (GameArchives.isOpen_Signin)
                 {
@@ -139,7 +139,7 @@ public class HomePanel : EffectWidget
                     OnClickSignIn();
                 }
             }
-            else if (Year > PlayerPrefs.GetInt("GA-SignInYear", 0))
+            else if (GameArchives.isOpen_Signin && Year > PlayerPrefs.GetInt("GA-SignInYear", 0))
             {
                 if (GameArchives.isOpen_Signin)
                 {

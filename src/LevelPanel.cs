@@ -78,10 +78,10 @@ public class LevelPanel : EffectWidget
         // This offset puts the current item near the middle of the view. Example: an item at
         // x=1000 in an 800-wide view with 200-wide items gives 0-1000+400+100 = -500.
         var toX = 0 - NowLevel.anchoredPosition.x + ScrollView.rect.width * 0.5f + mItem_Level.rect.width * 0.5f;
-        // Offsets within half a view width keep the start position. Offsets past the far end are
-        // clamped so Content's right edge meets the view's right edge; for example, view 800 and
-        // content 3000 clamp to -2200.
-        if (Mathf.Abs(toX) < ScrollView.rect.width * 0.5f)
+        // Positive offsets and those within half a view width keep the start position. Offsets
+        // past the far end are clamped so Content's right edge meets the view's right edge; for
+        // example, view 800 and content 3000 clamp to -2200.
+        if (toX > 0f || Mathf.Abs(toX) < ScrollView.rect.width * 0.5f)
         {
             toX = 0f;
         }

@@ -220,11 +220,11 @@ public class LosePanel : EffectWidget
             {
                 lis_RankData[i].Ranking = lis_RankData[i-1].Ranking + 1;
             }
-            // The window is 20 rows: the top 20 if the player is in the first ten, the last 20
+            // The window is up to 20 rows: the top 20 if the player is in the first ten, the last 20
             // near the end, and otherwise ten rows above the player and nine below.
             if (mMapGardeDataIndex<10)
             {
-                mtempData = lis_RankData.GetRange(0, 20);
+                mtempData = lis_RankData.GetRange(0, Mathf.Min(20, lis_RankData.Count));
             }
             else if (mMapGardeDataIndex>lis_RankData.Count-10)
             {

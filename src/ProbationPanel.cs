@@ -57,6 +57,12 @@ public class ProbationPanel : EffectWidget
             }
         }
 
+        // Nothing is left to offer once every item is unlocked, so the panel goes at once.
+        if (temps.Count == 0)
+        {
+            DirectDestroy();
+            return;
+        }
         // The int overload of Random.Range excludes the upper bound, so any remaining entry can be
         // picked.
         ProbationTemp = temps[UnityEngine.Random.Range(0, temps.Count)];

@@ -619,7 +619,7 @@ public class SceneBase : MonoBehaviour
                 levelup.localPosition = Vector3.zero;
                 // This DOTween call only serves as a 2-second timer before the level-up effect is
                 // recycled.
-                DOTween.To(() => 1, null, 1, 2f).OnComplete(() =>
+                DOTween.To(() => 1, (int a) => { }, 1, 2f).OnComplete(() =>
                 {
                     Singleton<PoolManager>.Instance.RecycleObj(levelup.gameObject);
                 });
@@ -1015,6 +1015,7 @@ public class SceneBase : MonoBehaviour
             mbommA.BirthPos = GameSetting.Instance.OneBombPos;
             mbommA.TransState(BommStateType.Birth);
             mbommA.ED_OnBombExplode += CreateOneBomb;
+            mbommA.m_aFracturedObjects = m_aFracturedObjects;
 
             // The hit handler is only added when none is attached, so a reused pooled bomb does
             // not get it twice.

@@ -170,14 +170,14 @@ public class WinPanel : EffectWidget
             //取出10个自己的名次；
             if (mMapGardeDataIndex < 10)
             {
-                // The window holds 20 rows. It starts at the top when the player is in the first
+                // The window holds up to 20 rows. It starts at the top when the player is in the first
                 // 10 and ends at the bottom when the player is in the last 10. Otherwise it starts
                 // 10 above the player. For example, index 35 of 60 shows indices 25 to 44.
-                t_newData = lis_RankData.GetRange(0, 20);
+                t_newData = lis_RankData.GetRange(0, Mathf.Min(20, lis_RankData.Count));
             }
             else if (mMapGardeDataIndex > lis_RankData.Count - 10)
             {
-                t_newData = lis_RankData.GetRange(lis_RankData.Count - 20, 20);
+                t_newData = lis_RankData.GetRange(Mathf.Max(0, lis_RankData.Count - 20), Mathf.Min(20, lis_RankData.Count));
             }
             else
             {
@@ -431,6 +431,7 @@ public class WinPanel : EffectWidget
                     // The score is doubled before InitData because the player row carries
                     // AddAllScore.
                     AddAllScore *= 2;
+                    mTx_BestTime.text = AddAllScore + "";
                     ParticleSystem t_ParticleSystem = Singleton<PoolManager>.Instance.CreatePool("gold/gold03", PoolType.Effect).GetComponent<ParticleSystem>();
                     t_ParticleSystem.Play();
                     t_ParticleSystem.transform.position = btn_Noad.transform.position;

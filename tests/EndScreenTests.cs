@@ -55,11 +55,14 @@ public class EndScreenTests : GameTest
     [InlineData(false, 1495, 7, 10)]
     [InlineData(false, 2795, 1, 3)]
     [InlineData(false, 395, 12, 16)]
-    public void LeaderboardRowsAreResortedRerankedAndCutAroundThePlayer(bool win, int score, int firstRank, int playerIndex)
+    [InlineData(true, 2550, 1, 5, 6, 7)]
+    [InlineData(true, 50, 1, 16, 16, 17)]
+    [InlineData(false, 2550, 1, 5, 6, 7)]
+    public void LeaderboardRowsAreResortedRerankedAndCutAroundThePlayer(bool win, int score, int firstRank, int playerIndex, int others = 30, int count = 20)
     {
-        WriteSocial(new[] { "me,Me," + score }.Concat(Enumerable.Range(0, 30).Select(k => "u" + k + ",N" + k + "," + (3000 - 100 * k))).ToArray());
+        WriteSocial(new[] { "me,Me," + score }.Concat(Enumerable.Range(0, others).Select(k => "u" + k + ",N" + k + "," + (3000 - 100 * k))).ToArray());
         List<WinPanel.RankData> rows = EndRound(win);
-        Assert.Equal(Enumerable.Range(firstRank, 20), rows.Select(r => r.Ranking));
+        Assert.Equal(Enumerable.Range(firstRank, count), rows.Select(r => r.Ranking));
         Assert.Equal(playerIndex, rows.FindIndex(r => r.IsPlayer));
         Assert.Equal("Me", rows[playerIndex].Name);
     }

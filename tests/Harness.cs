@@ -33,6 +33,7 @@ public abstract class GameTest : IDisposable
         GameArchives.gc_highscores = null;
         GameArchives.GameCenterID = "";
         GameArchives.OnLineGameTimes = 0;
+        GameArchives.isOpen_Signin = true;
         PopupGold.Lis_PopupGold.Clear();
         LoadingScene.Loading = false;
         UnityEngine.Random.InitState(7);

@@ -234,6 +234,23 @@ public class HomeTests : GameTest
         Run("wait 0.7");
         Assert.False(GameArchives.IsProbationBomb || GameArchives.IsProbationPlayer);
         Assert.NotNull(Find("ProbationPanel(Clone)"));
+        PlayerPrefs.SetInt("UnClockEffect-3", 1);
+        UnityEngine.Random.InitState(6);
+        StartGame();
+        Run("frames 1");
+        Assert.Null(Find("ProbationPanel(Clone)"));
+    }
+
+    [Fact]
+    public void WithSignInSwitchedOffALaterStartShowsThePendingUnlocks()
+    {
+        PlayerPrefs.SetInt("GA-FirstPlayGame", 1);
+        GameArchives.isOpen_Signin = false;
+        GameArchives.Init();
+        GameArchives.AddExp(60);
+        StartGame();
+        Assert.Null(Find("SignInPanel(Clone)"));
+        Assert.NotNull(Find("GiftPanel(Clone)"));
     }
 
     [Fact]

@@ -106,9 +106,11 @@ public class RoundTests : GameTest
         Assert.Equal("KO", TextOf("sp_ko(Clone)"));
         Assert.True(Player.Crown.gameObject.activeSelf);
         Assert.Equal(10, PopupGold.Lis_PopupGold.Count);
+        Assert.NotNull(Player.transform.Find("levelup"));
         Run("wait 2");
         Assert.Null(Find("KillTips"));
         Assert.Null(Find("sp_ko(Clone)"));
+        Assert.Null(Player.transform.Find("levelup"));
     }
 
     [Fact]

@@ -62,7 +62,7 @@ public static class DOTween
         T start = default;
         var tween = new Tweener { mDuration = duration, mTarget = target };
         tween.mStart = () => start = getter();
-        tween.mApply = t => setter?.Invoke(lerp(start, endValue, t));
+        tween.mApply = t => setter(lerp(start, endValue, t));
         sTweens.Add(tween);
         return tween;
     }
